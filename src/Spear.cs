@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to Weapon.
+/// </summary>
+public class Spear : Weapon
+{
+
+}
