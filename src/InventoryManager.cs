@@ -225,17 +225,17 @@ using System.Text;
         {
             arrEpicSkillData[(equipedWeapon.itemLevel - 1) / 6].Cast(bubble);
         }
-        else if (equipedWeapon.swordSkill != WEAPON_SWORD_SKILL.NONE)
+        else if (equipedWeapon.swordSkill != SWORD_SKILL.NONE)
         {
             waitTime = (arrSwordSkillData[(int)equipedWeapon.swordSkill - 1] as EffectSkillData).pauseTime;
             arrSwordSkillData[(int)equipedWeapon.swordSkill - 1].Cast(bubble);
         }
-        else if (equipedWeapon.spearSkill != WEAPON_SPEAR_SKILL.NONE)
+        else if (equipedWeapon.spearSkill != SPEAR_SKILL.NONE)
         {
             waitTime = (arrSpearSkillData[(int)equipedWeapon.spearSkill - 1] as EffectSkillData).pauseTime;
             arrSpearSkillData[(int)equipedWeapon.spearSkill - 1].Cast(bubble);
         }
-        else if (equipedWeapon.clawSkill != WEAPON_CLAW_SKILL.NONE)
+        else if (equipedWeapon.clawSkill != CLAW_SKILL.NONE)
         {
             waitTime = (arrClawSkillData[(int)equipedWeapon.clawSkill - 1] as EffectSkillData).pauseTime;
             arrClawSkillData[(int)equipedWeapon.clawSkill - 1].Cast(bubble);

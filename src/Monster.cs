@@ -216,6 +216,16 @@ public class Monster : CharacterController {
 		}
 	}
 	
+	/// <summary>
+	/// Sent to the floor after a clear: each killed monster hands its skulls to the run's result.
+	/// </summary>
+	public void SetSkull() {
+		if(_currentHP <= 0f) {
+			UIManager.instance.resultSkullCount += skullCount;
+			GameManager.instance.skullCount += skullCount;
+		}
+	}
+	
 	public override bool HitDamage(HIT hit, float damage) {
 		// Already dead: further hits do nothing and return false, so a kill is reported only once.
 		if(_currentHP <= 0) {

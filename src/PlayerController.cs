@@ -668,7 +668,7 @@ public class PlayerController : CharacterController
     /// </summary>
     public override bool HitDamage (HIT hit, float damage)
     {
-        PPController.PlayChromaticAberration();
+        PPController.PlayChromaticAberration(1f);
         GameManager.instance.cameraController.Shake(0.3f);
         SoundManager.instance.Play("cha_hit");
 

@@ -390,11 +390,29 @@ public class UI_Inventory : MonoBehaviour
             SoundManager.instance.Play("ui_looting_laning");
 
             selectedShieldNum = num;
-            selectedItem = InventoryManager.instance.listItem[selectedShieldNum] as Weapon;
+            selectedItem = InventoryManager.instance.listShield[selectedShieldNum];
             SelectSlot(ITEM_TYPE.SHIELD, selectedShieldNum);
             SetInfo(selectedItem);
 
             button_Disassemble.interactable = selectedShieldNum != equipedWeaponNum;
+        }
+    }
+
+    public void Click_ArmorSlot(int num)
+    {
+        if (selectedArmorNum == num)
+        {
+            SoundManager.instance.Play("ui_inventory_equip");
+
+            Click_EquipButton();
+        }
+        else
+        {
+            SoundManager.instance.Play("ui_looting_laning");
+
+            selectedArmorNum = num;
+            selectedItem = InventoryManager.instance.listArmor[selectedArmorNum];
+            SetInfo(selectedItem);
         }
     }
 
@@ -474,10 +492,12 @@ public class UI_Inventory : MonoBehaviour
                 UIManager.instance.SetUICharacterWeaponAura();
                 break;
             case INVENTORY_STATE.ARMOR:
-
+                equipedArmorNum = selectedArmorNum;
+                EquipedSlot(ITEM_TYPE.ARMOR, equipedArmorNum);
                 break;
             case INVENTORY_STATE.SHIELD:
-
+                equipedShieldNum = selectedShieldNum;
+                EquipedSlot(ITEM_TYPE.SHIELD, equipedShieldNum);
                 break;
         }
     }
@@ -1193,8 +1213,10 @@ public class UI_Inventory : MonoBehaviour
                 button_Disassemble.interactable = false;
                 break;
             case ITEM_TYPE.SHIELD:
+                CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("EquipedShieldNum", num);
                 break;
             case ITEM_TYPE.ARMOR:
+                CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("EquipedArmorNum", num);
                 break;
         }
 
