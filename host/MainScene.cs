@@ -62,6 +62,7 @@ public static class MainScene
         Pool("GoldSkull", Effect("GoldSkull", 0f), 30, pool);
 
         Tower tower = Build.Add<Tower>("Tower");
+        tower.gameObject.AddComponent<ShowWorldPosition>();
         tower.obj_Blind = Build.Obj("obj_Blind", tower.transform, false);
         tower.obj_BlindWhite = Build.Obj("obj_BlindWhite", tower.transform, false);
         tower.obj_Tower3_Effect = Build.Obj("obj_Tower3_Effect", tower.transform, false);
@@ -102,8 +103,7 @@ public static class MainScene
 
         MainUi.Create(gm, playerController, pp);
 
-        foreach (GameObject root in Engine.Objects.FindAll(g => g.transform.parent == null))
-            Build.FillBlanks(root);
+        Build.FillAll();
     }
 
     static void Pool(string name, GameObject prefab, int count, PoolManager pool)
@@ -284,6 +284,9 @@ public static class MainScene
         p.obj_Regdoll = Build.Obj("obj_Regdoll", go.transform, false);
         p.arrRg2D = Ragdoll(p.obj_Regdoll.transform, body.transform);
         p.ps_WeaponAura = Aura("ps_WeaponAura", go.transform);
+        ShadowParts shadow = Build.Add<ShadowParts>("Shadow", go.transform);
+        shadow.spriteRenderer = shadow.gameObject.AddComponent<SpriteRenderer>();
+        shadow.target = body.GetComponent<SpriteRenderer>();
 
         p.arrPet = Build.Many(5, i => Pet(i, go.transform));
         return p;
@@ -332,7 +335,7 @@ public static class MainScene
 
     static GameObject Character<T>(string name, string tag, string layer, RigidbodyType2D bodyType, out T c) where T : CharacterController
     {
-        GameObject go = Engine.NewPrefab(name);
+        GameObject go = Build.Prefab(name);
         go.tag = tag;
         go.layer = Layer(layer);
         c = go.AddComponent<T>();
@@ -357,6 +360,7 @@ public static class MainScene
         foreach (string clip in new[] { "Idle", "Move", "Skill", "Shoot", "Attack" })
             m.animator.AddClip(clip, 0.5f);
         Transform body = Build.Obj("Body", go.transform).transform;
+        Build.Set(m, "sr_Leg", new SpriteRenderer[2]);
         m.obj_RegDoll = Build.Obj("RegDoll", go.transform, false);
         m.arrRg2D = Ragdoll(m.obj_RegDoll.transform, body);
     }
@@ -373,6 +377,7 @@ public static class MainScene
             n.obj_SkillBuffIcon = Build.Many(3, i => Build.Obj("BuffIcon" + i, go.transform, false));
             foreach (GameObject icon in n.obj_SkillBuffIcon)
                 Build.Add<SpriteRenderer>("Icon", icon.transform);
+            Build.Add<SpriteRendererInitialize>("TowerSkin", go.transform);
         }
         if (m is Named_Sturner s)
         {
@@ -419,7 +424,7 @@ public static class MainScene
 
     static GameObject Effect(string name, float activeTime)
     {
-        GameObject go = Engine.NewPrefab(name);
+        GameObject go = Build.Prefab(name);
         go.AddComponent<SpriteRenderer>();
         if (activeTime > 0f) go.AddComponent<AutoDeactive>().activeTime = activeTime;
         return go;
@@ -428,7 +433,7 @@ public static class MainScene
     /// <summary> A damage number that its animation switches off after a second. </summary>
     static GameObject DamageEffect()
     {
-        GameObject go = Engine.NewPrefab("DamageEffect");
+        GameObject go = Build.Prefab("DamageEffect");
         go.AddComponent<AnimationEvent>();
         go.AddComponent<Animator>().AddClip("Entry", 1f).Event(1f, "Deactive");
         Build.Add<TextMeshPro>("Text", go.transform);

@@ -423,7 +423,7 @@ public static class MainUi
         ingame.button_ResultOK = Build.Button("button_ResultOK", result, () => ingame.Click_ResultButton(false));
         ingame.button_ResultAD = Build.Button("button_ResultAD", result, () => ingame.Click_ResultButton(true));
         ingame.ts_GridResultChest = Build.Ui("ResultChestGrid", result).transform;
-        ingame.pref_ResultChest = Engine.NewPrefab("ResultChest");
+        ingame.pref_ResultChest = Build.Prefab("ResultChest");
         Build.AddUi<Image>("Chest", ingame.pref_ResultChest.transform);
         ingame.pref_ResultChest = ingame.pref_ResultChest.transform.GetChild(0).gameObject;
         ingame.arrIcons = new[]

@@ -8,7 +8,7 @@ public static class SkillPrefabs
 
     public static GameObject Incarnation()
     {
-        GameObject go = Engine.NewPrefab("Incarnation");
+        GameObject go = Build.Prefab("Incarnation");
         Incarnation spirit = go.AddComponent<Incarnation>();
         spirit.animator = go.AddComponent<Animator>();
         foreach (string clip in new[] { "Attack_Sword", "Attack_Spear", "Attack_Claw" })
@@ -32,7 +32,7 @@ public static class SkillPrefabs
 
     static GameObject Wave(string name)
     {
-        GameObject go = Engine.NewPrefab(name);
+        GameObject go = Build.Prefab(name);
         go.layer = EffectLayer;
         SwordEffect wave = go.AddComponent<SwordEffect>();
         Build.Body(go, RigidbodyType2D.Kinematic);
@@ -45,7 +45,7 @@ public static class SkillPrefabs
     /// <summary> The king sword: its animation's "Hit" event strikes everything in range. </summary>
     public static GameObject SwordSkill2()
     {
-        GameObject go = Engine.NewPrefab("SwordSkill2");
+        GameObject go = Build.Prefab("SwordSkill2");
         go.AddComponent<SwordSkill2>();
         go.AddComponent<Animator>().AddClip("Entry", 1f).Event(0.4f, "Hit");
         return go;
@@ -53,7 +53,7 @@ public static class SkillPrefabs
 
     public static GameObject SpearSkill1()
     {
-        GameObject go = Engine.NewPrefab("SpearSkill1");
+        GameObject go = Build.Prefab("SpearSkill1");
         SpearSkill1 thorns = go.AddComponent<SpearSkill1>();
         thorns.arrObjChild = Build.Many(3, i => Build.Obj("Thorn" + i, go.transform));
         foreach (GameObject thorn in thorns.arrObjChild)
@@ -63,7 +63,7 @@ public static class SkillPrefabs
 
     public static GameObject Delayed<T>(string name) where T : SkillEffectPrefab
     {
-        GameObject go = Engine.NewPrefab(name);
+        GameObject go = Build.Prefab(name);
         T skill = go.AddComponent<T>();
         typeof(T).GetField("delay").SetValue(skill, 0.2f);
         return go;
@@ -73,9 +73,9 @@ public static class SkillPrefabs
     {
         GameObject go = Delayed<EpicSkill2>("EpicSkill2");
         EpicSkill2 beam = go.GetComponent<EpicSkill2>();
-        beam.pref_Start = Engine.NewPrefab("BeamStart");
-        beam.pref_End = Engine.NewPrefab("BeamEnd");
-        beam.pref_Beam = Engine.NewPrefab("Beam");
+        beam.pref_Start = Build.Prefab("BeamStart");
+        beam.pref_End = Build.Prefab("BeamEnd");
+        beam.pref_Beam = Build.Prefab("Beam");
         beam.pref_Beam.AddComponent<LineRenderer>();
         return go;
     }
@@ -90,7 +90,7 @@ public static class SkillPrefabs
     /// <summary> A lightning bolt that removes itself. </summary>
     public static GameObject Bolt(string name)
     {
-        GameObject go = Engine.NewPrefab(name);
+        GameObject go = Build.Prefab(name);
         AutoDeactive auto = go.AddComponent<AutoDeactive>();
         auto.isAutoDestroy = true;
         auto.activeTime = 0.5f;
@@ -100,7 +100,7 @@ public static class SkillPrefabs
     /// <summary> The tower 2 boss's laser: it hurts the player under it once, then fades. </summary>
     public static GameObject Laser()
     {
-        GameObject go = Engine.NewPrefab("Laser");
+        GameObject go = Build.Prefab("Laser");
         AutoDeactive auto = go.AddComponent<AutoDeactive>();
         auto.activeTime = 0.5f;
         auto.lr_Lazer = go.AddComponent<LineRenderer>();
