@@ -110,19 +110,19 @@ public class Named : Monster {
 					for(int j = 0; j < GameManager.instance.currentFloor.arrMonster.Length; j++) {
 						((Monster)GameManager.instance.currentFloor.arrMonster[j]).SetMultiflyMoveSpeed(isEnable ? 1.5f : 0.6666f);
 					}
-					obj_SkillBuffIcon[i].GetComponentInChildren<SpriteRenderer>().sprite = arrSprite_BuffIcon[0];
+					obj_SkillBuffIcon[i].GetComponentInChildren<SpriteRenderer>(true).sprite = arrSprite_BuffIcon[0];
 					break;
 				case NAMED_PASSIVE_SKILL.MONSTER_HP_UP :
 					for(int j = 0; j < GameManager.instance.currentFloor.arrMonster.Length; j++) {
 						((Monster)GameManager.instance.currentFloor.arrMonster[j]).SetMultiflyHP(isEnable ? 0.5f : -0.5f);
 					}
-					obj_SkillBuffIcon[i].GetComponentInChildren<SpriteRenderer>().sprite = arrSprite_BuffIcon[1];
+					obj_SkillBuffIcon[i].GetComponentInChildren<SpriteRenderer>(true).sprite = arrSprite_BuffIcon[1];
 					break;
 				case NAMED_PASSIVE_SKILL.MONSTER_LOW_PUSH_DISTANCE :
 					for(int j = 0; j < GameManager.instance.currentFloor.arrMonster.Length; j++) {
 						((Monster)GameManager.instance.currentFloor.arrMonster[j]).pushDistance -= isEnable ? 0.5f : -0.5f;
 					}
-					obj_SkillBuffIcon[i].GetComponentInChildren<SpriteRenderer>().sprite = arrSprite_BuffIcon[2];
+					obj_SkillBuffIcon[i].GetComponentInChildren<SpriteRenderer>(true).sprite = arrSprite_BuffIcon[2];
 					break;
 			}
 		}

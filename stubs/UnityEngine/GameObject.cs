@@ -145,21 +145,21 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        // This object and its children, depth first, active objects only.
-        public T GetComponentInChildren<T>()
+        // This object and its children, depth first, active objects only unless includeInactive.
+        public T GetComponentInChildren<T>(bool includeInactive = false)
         {
-            T[] found = GetComponentsInChildren<T>();
+            T[] found = GetComponentsInChildren<T>(includeInactive);
             return found.Length > 0 ? found[0] : default(T);
         }
 
-        public T[] GetComponentsInChildren<T>()
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var found = new List<T>();
-            if (activeInHierarchy) Collect(this, found);
+            if (activeInHierarchy || includeInactive) Collect(this, found, includeInactive);
             return found.ToArray();
         }
 
-        static void Collect<T>(GameObject go, List<T> found)
+        static void Collect<T>(GameObject go, List<T> found, bool includeInactive)
         {
             foreach (Component c in go.components)
             {
@@ -167,7 +167,7 @@ namespace UnityEngine
             }
             foreach (Transform child in go.tr.children)
             {
-                if (child.go.active) Collect(child.go, found);
+                if (child.go.active || includeInactive) Collect(child.go, found, includeInactive);
             }
         }
 
