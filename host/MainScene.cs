@@ -287,6 +287,7 @@ public static class MainScene
         ShadowParts shadow = Build.Add<ShadowParts>("Shadow", go.transform);
         shadow.spriteRenderer = shadow.gameObject.AddComponent<SpriteRenderer>();
         shadow.target = body.GetComponent<SpriteRenderer>();
+        shadow.ts_Target = body.transform;
 
         p.arrPet = Build.Many(5, i => Pet(i, go.transform));
         return p;

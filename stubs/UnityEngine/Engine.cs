@@ -11,7 +11,8 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        // One frame is 1/60 s of real time; game time is that times Time.timeScale.
+        // One frame is 1/60 s of real time; game time is that times Time.timeScale. Start runs before
+        // the physics step, as the engine calls it before a new object's first physics update.
         public const float Step = 1f / 60f;
         const double Eps = 1e-6;
         const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -56,8 +57,8 @@ namespace UnityEngine
         {
             Input.NextFrame();
             Time.Advance(Step);
-            Physics2D.Simulate(Time.deltaTime);
             RunStarts();
+            Physics2D.Simulate(Time.deltaTime);
             SendToAll("Update");
             RunCoroutines();
             RunTimers();
