@@ -268,15 +268,21 @@ namespace UnityEngine
         // bodies and colliders without a body do not move.
         static void Separate(List<Collider2D> colliders, List<Rigidbody2D> bodies)
         {
+            int n = colliders.Count;
+            var weight = new float[n];
+            for (int i = 0; i < n; i++) weight[i] = colliders[i].isTrigger ? 0f : Mobility(bodies[i]);
             for (int iteration = 0; iteration < 3; iteration++)
             {
-                for (int i = 0; i < colliders.Count; i++)
+                Vector2[] center, half;
+                Bounds(colliders, out center, out half);
+                for (int i = 0; i < n; i++)
                 {
-                    for (int j = i + 1; j < colliders.Count; j++)
+                    for (int j = i + 1; j < n; j++)
                     {
+                        float wa = weight[i], wb = weight[j];
+                        if (wa + wb == 0f || Apart(center, half, i, j) || ReferenceEquals(bodies[i], bodies[j])) continue;
                         Collider2D a = colliders[i], b = colliders[j];
-                        float wa = Mobility(bodies[i]), wb = Mobility(bodies[j]);
-                        if (wa + wb == 0f || bodies[i] == bodies[j] || a.isTrigger || b.isTrigger || ignored[a.go.layer, b.go.layer]) continue;
+                        if (a.isTrigger || b.isTrigger || ignored[a.go.layer, b.go.layer]) continue;
                         Vector2 push = a.Penetration(b);
                         if (push.sqrMagnitude == 0f) continue;
                         if (wa > 0f) bodies[i].Shift(push * (wa / (wa + wb)));
@@ -284,6 +290,24 @@ namespace UnityEngine
                     }
                 }
             }
+        }
+
+        // World bounding boxes, worked out once per pass so the pair loops can skip far pairs.
+        static void Bounds(List<Collider2D> colliders, out Vector2[] center, out Vector2[] half)
+        {
+            center = new Vector2[colliders.Count];
+            half = new Vector2[colliders.Count];
+            for (int i = 0; i < colliders.Count; i++)
+            {
+                center[i] = colliders[i].Center;
+                half[i] = colliders[i] is CircleCollider2D c ? new Vector2(c.Radius, c.Radius) : ((BoxCollider2D)colliders[i]).Half;
+            }
+        }
+
+        static bool Apart(Vector2[] center, Vector2[] half, int i, int j)
+        {
+            return Math.Abs(center[i].x - center[j].x) > half[i].x + half[j].x + Collider2D.Contact
+                || Math.Abs(center[i].y - center[j].y) > half[i].y + half[j].y + Collider2D.Contact;
         }
 
         internal static void Reset()
@@ -316,11 +340,13 @@ namespace UnityEngine
             Separate(colliders, bodies);
             var now = new HashSet<(Collider2D, Collider2D)>();
             var entered = new List<(Collider2D, Collider2D)>();
+            Vector2[] center, half;
+            Bounds(colliders, out center, out half);
             for (int i = 0; i < colliders.Count; i++)
             {
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
-                    if (bodies[i] == null && bodies[j] == null || bodies[i] == bodies[j] || ignored[colliders[i].go.layer, colliders[j].go.layer]) continue;
+                    if (Apart(center, half, i, j) || ReferenceEquals(bodies[i], bodies[j]) || bodies[i] == null && bodies[j] == null || ignored[colliders[i].go.layer, colliders[j].go.layer]) continue;
                     if (!colliders[i].Overlaps(colliders[j])) continue;
                     var pair = (colliders[i], colliders[j]);
                     now.Add(pair);
