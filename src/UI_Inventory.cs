@@ -200,6 +200,8 @@ public class UI_Inventory : MonoBehaviour
         selectedWeaponNum = equipedWeaponNum;
         equipedShieldNum = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("EquipedShieldNum", 0);
         selectedShieldNum = equipedShieldNum;
+        equipedArmorNum = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("EquipedArmorNum", 0);
+        selectedArmorNum = equipedArmorNum;
 
         currentSelectPetNum = 0;
 
@@ -289,9 +291,8 @@ public class UI_Inventory : MonoBehaviour
             arrImage_ShieldTierFrame[i].fillAmount = 0;
         }
 
-        // The last list entry is left out of the loop and handled separately below through frame
-        // 3.
-        for (int i = 0; i < arrButtonShieldSlot.Length - 1; ++i)
+        // The last list entry's frame 3 is set again below, from its hell pieces.
+        for (int i = 0; i < arrButtonShieldSlot.Length; ++i)
         {
             arrButtonShieldSlot[i].interactable = (InventoryManager.instance.listShield[i] as Shield).level > 0;
 
@@ -1264,7 +1265,7 @@ public class UI_Inventory : MonoBehaviour
 
         if (state > (int)INVENTORY_STATE.WEAPON)
         {
-            obj_ShieldAndArmorButtons.GetComponent<Button>().interactable = GameManager.instance.goldSkullCount > 0;
+            obj_ShieldAndArmorButtons.GetComponent<Button>().interactable = GameManager.instance.goldSkullCount >= 300;
         }
 
         if (state == (int)INVENTORY_STATE.WEAPON)
