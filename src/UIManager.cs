@@ -1783,6 +1783,7 @@ public class UIManager : MonoBehaviour
         SetMainMenu(false);
         obj_Background_Shop.SetActive(true);
         obj_UI_Shop.SetActive(true);
+        uI_Shop.Initialize();
         obj_Shop_BackButton.SetActive(true);
 
         camShopStartHeight = 0f;
