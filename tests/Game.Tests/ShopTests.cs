@@ -258,4 +258,21 @@ public class ShopTests
         Assert.Contains("text_BossPackagePrice: " + price, screen);
         Assert.Empty(Engine.Errors);
     }
+
+    [Fact]
+    public void ARestoreBeforeTheMenuSceneIsQueuedUntilItLoads()
+    {
+        using var game = new TestGame(1, g => ObscuredPrefs.SetBool("Tutorial1", true));
+        game.Run("wait 1");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Boot");
+        Engine.Frame();
+        Assert.Equal(0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        RestoreManager.instance.Restore_Soul_Pack(true);
+        Assert.False(ObscuredPrefs.GetBool("soul_pack", false));
+        Engine.Frame();
+        Assert.Equal(1, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        Assert.True(ObscuredPrefs.GetBool("soul_pack", false));
+        Assert.Equal(500, TestGame.Game.soulCount);
+        Assert.Equal(5000, TestGame.Game.skullCount);
+    }
 }
