@@ -72,9 +72,11 @@ public static class MainScene
             Named<Named_Archer>("Named_Archer", 1f, 5f), Named<Named_Sturner>("Named_Bomber", 1f, 5f),
         };
         GameObject[] bossPrefabs = { Boss<Boss>("Boss_T1", 0, 100003, false), Boss<Boss>("Boss_T2", 1, 100004, true), Boss<Boss_T3>("Boss_T3", 2, 100005, false) };
-        for (int i = 0; i < 5; i++)
+        // Five floors used in turn, then the top: Tower.SetNextFloor moves the floor three below
+        // the player's up to two above it.
+        for (int i = 0; i < 6; i++)
         {
-            Floor floor = FloorObject(i, tower.transform, i == 4);
+            Floor floor = FloorObject(i, tower.transform, i == 5);
             floor.arrPref_Named = namedPrefabs;
             floor.arrPref_Boss = bossPrefabs;
         }
