@@ -233,8 +233,9 @@ public static class MainScene
         go.transform.localPosition = new Vector3(x, 0f, 0f);
         go.tag = tag;
         go.layer = Layer("Wall");
-        BoxCollider2D box = Build.Box(go, 0.2f, 3f);
-        box.offset = new Vector2(0f, 1f);
+        // A thick wall whose inner face is 0.1 from x, so a fast body cannot pass it in one step.
+        BoxCollider2D box = Build.Box(go, 1f, 3f);
+        box.offset = new Vector2(x < 0f ? -0.4f : 0.4f, 1f);
         box.enabled = false;
         return box;
     }

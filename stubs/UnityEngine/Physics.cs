@@ -182,6 +182,8 @@ namespace UnityEngine
         [SerializeField] float m_GravityScale = 1f;
         [SerializeField] float m_Mass = 1f;
         Vector2? moveTo;
+        // Where the body stood before this physics step: a pair is pushed back to the side it came from.
+        internal Vector2 before;
 
         public float mass { get { return m_Mass; } set { m_Mass = value; } }
 
@@ -215,6 +217,7 @@ namespace UnityEngine
 
         internal void Simulate(float dt)
         {
+            before = position;
             if (m_BodyType == RigidbodyType2D.Static)
             {
                 moveTo = null;
@@ -285,12 +288,18 @@ namespace UnityEngine
                         if (a.isTrigger || b.isTrigger || ignored[a.go.layer, b.go.layer]) continue;
                         Vector2 push = a.Penetration(b);
                         if (push.sqrMagnitude == 0f) continue;
+                        // A body that went past the other's middle this step goes back the way it came.
+                        float side = (center[i].x - Moved(bodies[i]).x) - (center[j].x - Moved(bodies[j]).x);
+                        if (push.x != 0f && side * push.x < 0f)
+                            push.x = Math.Sign(side) * (half[i].x + half[j].x + Math.Abs(center[i].x - center[j].x));
                         if (wa > 0f) bodies[i].Shift(push * (wa / (wa + wb)));
                         if (wb > 0f) bodies[j].Shift(push * -(wb / (wa + wb)));
                     }
                 }
             }
         }
+
+        static Vector2 Moved(Rigidbody2D rb) { return rb == null ? Vector2.zero : rb.position - rb.before; }
 
         // World bounding boxes, worked out once per pass so the pair loops can skip far pairs.
         static void Bounds(List<Collider2D> colliders, out Vector2[] center, out Vector2[] half)
