@@ -244,7 +244,10 @@ public static class MainScene
         GameObject go = Build.Obj("Player");
         go.tag = "Player";
         go.layer = Layer("Player");
+        // The pets start first, so the heart pet's bonus is in before the player fills its hearts.
+        Pet[] pets = Build.Many(5, i => Pet(i, go.transform));
         PlayerController p = go.AddComponent<PlayerController>();
+        p.arrPet = pets;
         p.rb = Build.Body(go);
         Build.Box(go, 0.5f, 1f).offset = new Vector2(0f, 0.5f);
         p.hp = 3;
@@ -276,6 +279,10 @@ public static class MainScene
         p.arrAnimator_StateHit[0].gameObject.AddComponent<TextMeshPro>();
 
         p.ts_Shield = Build.Obj("ts_Shield", go.transform, false).transform;
+        // The skill shield is a solid body on the effect layer: it holds the enemies, not the player.
+        p.ts_Shield.gameObject.layer = Layer("Effect");
+        Build.Body(p.ts_Shield.gameObject, RigidbodyType2D.Kinematic);
+        Build.Box(p.ts_Shield.gameObject, 0.4f, 1f).offset = new Vector2(0f, 0.5f);
         Animator shield = p.ts_Shield.gameObject.AddComponent<Animator>();
         shield.AddClip("Out1", 0.7f);
         shield.AddClip("Out2", 0.7f);
@@ -288,7 +295,6 @@ public static class MainScene
         shadow.spriteRenderer = shadow.gameObject.AddComponent<SpriteRenderer>();
         shadow.target = body.GetComponent<SpriteRenderer>();
 
-        p.arrPet = Build.Many(5, i => Pet(i, go.transform));
         return p;
     }
 

@@ -394,6 +394,7 @@ public static class MainUi
             skill.button = Build.Button(names[i], skill.transform, skills[i]);
             skill.arrImage_Gage = Build.Many(3, j => Img("Gage" + j, skill.transform));
             skill.arrImage_Bubble = Build.Many(3, j => Img("Bubble" + j, skill.transform));
+            skill.arrSprite_Bubble = new[] { new Sprite("bubble_empty"), new Sprite("bubble_full") };
             return skill;
         });
 

@@ -492,9 +492,9 @@ public class PlayerController : CharacterController
         {
             #region Charge Pet Gage
             // Attack-skill gauge charges only on a hit, only while fewer bubbles are stored than
-            // the weapon grade, and not while a damage buff, claw second strike or spear skill is
-            // active.
-            if(arrBubbleCount[2] < (int)weapon.grade && buffDamage == 0 && this.claw2ndAttack == 0 && !isEnableSpearSkill1)
+            // the weapon grade (at most 3), and not while a damage buff, claw second strike or spear
+            // skill is active.
+            if(arrBubbleCount[2] < Mathf.Clamp((int)weapon.grade, 0, 3) && buffDamage == 0 && this.claw2ndAttack == 0 && !isEnableSpearSkill1)
             {
                 arrSkillCurrentGage[2]++;
                 switch(weapon.weapon_type)

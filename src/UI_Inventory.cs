@@ -443,7 +443,7 @@ public class UI_Inventory : MonoBehaviour
                     weapon = InventoryManager.instance.listItem[i] as Weapon;
 
                     float maxGetSoul = weapon.itemLevel;
-                    maxGetSoul *= DataManager.instance.WEAPON_DESTROY_GRADE_FACTOR[(int)weapon.grade];
+                    maxGetSoul *= DataManager.instance.WEAPON_DESTROY_GRADE_FACTOR[Mathf.Clamp((int)weapon.grade, 0, 3)];
                     maxGetSoul += weapon.getSoul;
                     // Each weapon pays at least 1, even when its level × factor + getSoul floors
                     // to 0.
@@ -454,7 +454,7 @@ public class UI_Inventory : MonoBehaviour
         else
         {
             float maxGetSoul = weapon.itemLevel;
-            maxGetSoul *= DataManager.instance.WEAPON_DESTROY_GRADE_FACTOR[(int)weapon.grade];
+            maxGetSoul *= DataManager.instance.WEAPON_DESTROY_GRADE_FACTOR[Mathf.Clamp((int)weapon.grade, 0, 3)];
             maxGetSoul += weapon.getSoul;
             // Single dismantle: floor(itemLevel × grade factor + getSoul), with a minimum of 1.
             // Example: level 12, factor 2.5, getSoul 3 gives 33.
