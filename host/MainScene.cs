@@ -313,7 +313,7 @@ public static class MainScene
     {
         Pet pet = Build.Add<Pet>("Pet" + num);
         pet.num = num;
-        pet.transform.position = new Vector3(-4.8f - 0.4f * num, 0.8f, 0f);
+        pet.transform.position = new Vector3(-0.8f - 0.4f * num, 1f, 0f);
         pet.ts_Target = player;
         pet.animator = pet.gameObject.AddComponent<Animator>();
         pet.animator.AddClip("Attack", 0.5f);
