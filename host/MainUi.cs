@@ -361,6 +361,8 @@ public static class MainUi
             close();
         });
         Build.Button("button_ExitTower", option.transform, Click(ui.Click_ExitTower));
+        Build.Button("button_RestorePurchases", option.transform, Click(() => IapManager.Instance.RestorePurchases()));
+        Build.Button("button_Quit", option.transform, Click(ui.Exit));
     }
 
     static void InGame(UIManager ui, GameManager gm, PlayerController player, PostProcessingController pp, Transform root)

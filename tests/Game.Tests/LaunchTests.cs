@@ -99,6 +99,11 @@ public class LaunchTests
         Assert.DoesNotContain("panel_Option", game.Screen());
         Assert.False(TestGame.Find("obj_Credits").activeSelf);
         Assert.False(TestGame.Find("obj_DarkScreen").activeSelf);
+
+        int restores = game.Log.ToString().Split("ClearTransactionLog").Length;
+        game.Run("click button_Main_Option", "click button_RestorePurchases");
+        Assert.Equal(restores + 1, game.Log.ToString().Split("ClearTransactionLog").Length);
+        Assert.False(GameHost.Run("click button_Quit"));
     }
 
     [Fact]
