@@ -31,9 +31,11 @@ public static class MainScene
     public static void Create()
     {
         // The project's layer collision matrix: walls stop only the player, minions pass named
-        // enemies and chests, effects touch only enemies.
+        // enemies and chests, named enemies and chests pass each other (the floor spawns them on
+        // one spot), effects touch only enemies.
         int player = Layer("Player"), monster = Layer("Monster"), named = Layer("Named"), wall = Layer("Wall"), effect = Layer("Effect");
         Physics2D.IgnoreLayerCollision(monster, named);
+        Physics2D.IgnoreLayerCollision(named, named);
         Physics2D.IgnoreLayerCollision(monster, wall);
         Physics2D.IgnoreLayerCollision(named, wall);
         Physics2D.IgnoreLayerCollision(effect, player);
