@@ -121,7 +121,7 @@ public class Tower : MonoBehaviour
                 int pahIndex = (int)Mathf.Repeat(nextIndex - 3, arrFloor.Length - 1);
                 int pahNextIndex = (int)Mathf.Repeat(nextIndex + 1, arrFloor.Length - 1);
 
-                arrFloor[pahIndex].monsterHP = DataManager.instance.ENEMY_BASE_HP[GameManager.instance.towerCount] + (GameManager.instance.floorCount) * DataManager.instance.ENEMY_GROW_HP_BY_FLOOR[GameManager.instance.towerCount] * (1 + Mathf.FloorToInt((GameManager.instance.floorCount) / 20f) * DataManager.instance.ENEMY_GROW_HP_BY_FLOOR_FACTOR);
+                arrFloor[pahIndex].monsterHP = DataManager.instance.ENEMY_BASE_HP[GameManager.instance.towerCount] + (GameManager.instance.floorCount + 2) * DataManager.instance.ENEMY_GROW_HP_BY_FLOOR[GameManager.instance.towerCount] * (1 + Mathf.FloorToInt((GameManager.instance.floorCount + 2) / 20f) * DataManager.instance.ENEMY_GROW_HP_BY_FLOOR_FACTOR);
 
                 StartCoroutine(SetObjectPosition(arrFloor[pahIndex], arrFloor[pahNextIndex].transform.position + Vector3.up * floorHeight, 3.0f, true));
             }
@@ -129,7 +129,7 @@ public class Tower : MonoBehaviour
             {
                 int nextNextIndex = (int)Mathf.Repeat(nextIndex + 1, arrFloor.Length - 1);
 
-                arrFloor[arrFloor.Length - 1].monsterHP = DataManager.instance.ENEMY_BASE_HP[GameManager.instance.towerCount] + (GameManager.instance.floorCount) * DataManager.instance.ENEMY_GROW_HP_BY_FLOOR[GameManager.instance.towerCount] * (1 + Mathf.FloorToInt((GameManager.instance.floorCount) / 20f) * DataManager.instance.ENEMY_GROW_HP_BY_FLOOR_FACTOR);
+                arrFloor[arrFloor.Length - 1].monsterHP = DataManager.instance.ENEMY_BASE_HP[GameManager.instance.towerCount] + (GameManager.instance.floorCount + 2) * DataManager.instance.ENEMY_GROW_HP_BY_FLOOR[GameManager.instance.towerCount] * (1 + Mathf.FloorToInt((GameManager.instance.floorCount + 2) / 20f) * DataManager.instance.ENEMY_GROW_HP_BY_FLOOR_FACTOR);
                 arrFloor[arrFloor.Length - 1].Initialize(false, GameManager.instance.floorCount + 2);
 
                 arrFloor[arrFloor.Length - 1].transform.position = arrFloor[nextNextIndex].transform.position + Vector3.up * floorHeight;

@@ -238,6 +238,8 @@ public class ClimbTests
             game.Run("wait 3.1");
             Assert.Equal(y + 3.84f * i, Floor.transform.position.y, 2);
             Assert.All(Floor.arrMonster, m => Assert.True(m.gameObject.activeInHierarchy && m.currentHP > 0f));
+            // Tower 1's minions have 1 + 2 HP a floor (floors 5 and up come from the reused ring).
+            Assert.Equal(1f + 2f * i, Floor.monsterHP);
         }
     }
 
