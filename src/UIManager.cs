@@ -1382,6 +1382,13 @@ public class UIManager : MonoBehaviour
         }
 
         text_BossCountDown.color = leftTime > 5f ? Color.white : Color.red;
+
+        // The last 5 seconds flash the countdown; the boss's death stops the flash.
+        if (leftTime <= 5f && iEnumeratorBossCountDownFlashEffect == null)
+        {
+            iEnumeratorBossCountDownFlashEffect = BossCountDownFlashEffectCoroutine();
+            StartCoroutine(iEnumeratorBossCountDownFlashEffect);
+        }
     }
 
     public IEnumerator BossCountDownEffectCoroutine()

@@ -218,7 +218,10 @@ public class EnemyTests
         Assert.Equal(-2.3f, TestGame.Player.transform.position.x, 2);
         Assert.Contains("text_BossCountDown: ", screen);
 
-        game.Run("wait 7");
+        // The last five seconds flash the countdown.
+        game.Run("wait 5");
+        Assert.NotNull(UIManager.instance.iEnumeratorBossCountDownFlashEffect);
+        game.Run("wait 2");
         Assert.True(boss.obj_EyeRedLine.activeSelf);
         Assert.Contains("text_ResultTitle: YOU DIED", game.Run("wait 8", "screen"));
         Assert.Equal(boss.hp, boss.currentHP);
