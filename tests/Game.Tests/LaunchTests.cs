@@ -109,7 +109,11 @@ public class LaunchTests
     [Fact]
     public void EscapeClosesTheTopmostLayerAndFromTheMenuAsksToQuit()
     {
-        using var game = new TestGame(1, SkipTutorials);
+        using var game = new TestGame(1, g =>
+        {
+            SkipTutorials(g);
+            ObscuredPrefs.SetString("Chest", "-1|");
+        });
         game.Run("wait 2", "click button_Main_Option", "click button_Credits", "key Escape");
         Assert.False(TestGame.Find("obj_Credits").activeSelf);
         Assert.True(TestGame.Find("panel_Option").activeSelf);
@@ -122,7 +126,20 @@ public class LaunchTests
         Assert.False(TestGame.Find("panel_Worldmap").activeSelf);
         Assert.True(TestGame.Find("panel_Menu").activeSelf);
 
+        game.Run("click button_Main_Inventory", "wait 1", "click button_Reinforcement", "key Escape");
+        Assert.False(TestGame.Find("panel_Enchant").activeSelf);
+        Assert.True(TestGame.Find("panel_Inventory").activeSelf);
+        game.Run("key Escape", "wait 0.1");
+        Assert.False(TestGame.Find("panel_Inventory").activeSelf);
+        game.Run("click button_Main_Shop", "wait 2", "key Escape", "wait 2");
+        Assert.False(TestGame.Find("panel_Shop").activeSelf);
+        game.Run("click button_Main_Chest", "wait 1", "key Escape", "wait 1");
+        Assert.False(TestGame.Find("panel_Chest").activeSelf);
+
         Assert.Contains("text_Popup: Quit the game?", game.Run("key Escape", "screen"));
+        game.Run("key Escape");
+        Assert.False(TestGame.Find("panel_Popup").activeSelf);
+        game.Run("key Escape");
         Assert.False(Application.isQuitting);
         Assert.False(GameHost.Run("click button_PopupYes"));
         Assert.True(Application.isQuitting);
