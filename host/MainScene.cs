@@ -1,6 +1,5 @@
 // Scene 1 "Main" as the engine would load it: the managers, the tower with its floors, the
 // player with its pets, the prefabs and catalogs the scripts are given, then the UI (MainUi.cs).
-using System.Collections.Generic;
 using SpriteToParticlesAsset;
 using TMPro;
 using UnityEngine;
@@ -8,7 +7,7 @@ using UnityEngine.PostProcessing;
 
 public static class MainScene
 {
-    public static readonly string[] Sounds =
+    static readonly string[] Sounds =
     {
         "bgm_T1", "bgm_T2", "bgm_T3", "bgm_boss", "boss_common_dead", "boss_common_explosion", "boss_common_finish",
         "boss_common_swing", "boss_T1_rattling1", "boss_T1_rattling2", "boss_T2_rattling1", "boss_T2_rattling2", "boss_T2_beamdown",
@@ -329,7 +328,7 @@ public static class MainScene
     }
 
     /// <summary> Two ragdoll parts that copy the body's sprites when they show. </summary>
-    public static Rigidbody2D[] Ragdoll(Transform parent, Transform body)
+    static Rigidbody2D[] Ragdoll(Transform parent, Transform body)
     {
         SpriteRenderer target = body.gameObject.AddComponent<SpriteRenderer>();
         return Build.Many(2, i =>

@@ -1,6 +1,5 @@
 // The UI of scene "Main": UIManager with its panels and every button wired to its handler as the
 // scene wires it. Decorative references are filled with blanks by Build.FillBlanks.
-using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -8,8 +7,6 @@ using UnityEngine.UI;
 
 public static class MainUi
 {
-    static SoundManager Sound { get { return SoundManager.instance; } }
-
     static UnityAction Click(UnityAction action)
     {
         return () =>
@@ -427,8 +424,8 @@ public static class MainUi
         ingame.button_ResultAD = Build.Button("button_ResultAD", result, () => ingame.Click_ResultButton(true));
         ingame.ts_GridResultChest = Build.Ui("ResultChestGrid", result).transform;
         ingame.pref_ResultChest = Build.Prefab("ResultChest");
-        Build.AddUi<Image>("Chest", ingame.pref_ResultChest.transform);
-        ingame.pref_ResultChest = ingame.pref_ResultChest.transform.GetChild(0).gameObject;
+        ingame.pref_ResultChest.AddComponent<RectTransform>();
+        ingame.pref_ResultChest.AddComponent<Image>();
         ingame.arrIcons = new[]
         {
             new UI_InGame.ChestIcon { minNum = -2, maxNum = -1, sprite = Build.Blank },

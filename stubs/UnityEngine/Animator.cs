@@ -54,7 +54,6 @@ namespace UnityEngine
         }
 
         public void SetTrigger(string name) { Play(name); }
-        public void ResetTrigger(string name) { }
 
         public void SetBool(string name, bool value)
         {

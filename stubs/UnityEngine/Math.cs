@@ -246,11 +246,6 @@ namespace UnityEngine
             Array.Sort(m_Keys, (p, q) => p.time.CompareTo(q.time));
         }
 
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        }
-
         public float Evaluate(float time)
         {
             if (m_Keys.Length == 0) return 0f;

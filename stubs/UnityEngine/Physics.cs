@@ -23,17 +23,6 @@ namespace UnityEngine
 
         // -1 for a name not in the table.
         public static int NameToLayer(string layerName) { return layerName == null ? -1 : Array.IndexOf(names, layerName); }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer >= 0) mask |= 1 << layer;
-            }
-            return mask;
-        }
     }
 
     public struct RaycastHit2D
@@ -180,12 +169,9 @@ namespace UnityEngine
     {
         [SerializeField] RigidbodyType2D m_BodyType;
         [SerializeField] float m_GravityScale = 1f;
-        [SerializeField] float m_Mass = 1f;
         Vector2? moveTo;
         // Where the body stood before this physics step: a pair is pushed back to the side it came from.
         internal Vector2 before;
-
-        public float mass { get { return m_Mass; } set { m_Mass = value; } }
 
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
@@ -265,9 +251,9 @@ namespace UnityEngine
             ignored[layer1, layer2] = ignored[layer2, layer1] = ignore;
         }
 
-        static float Mobility(Rigidbody2D rb) { return rb != null && rb.bodyType == RigidbodyType2D.Dynamic ? 1f / rb.mass : 0f; }
+        static float Mobility(Rigidbody2D rb) { return rb != null && rb.bodyType == RigidbodyType2D.Dynamic ? 1f : 0f; }
 
-        // Pushes apart the solid pairs in which a Dynamic body takes part, shared by mass; other
+        // Pushes apart the solid pairs in which a Dynamic body takes part, shared equally; other
         // bodies and colliders without a body do not move.
         static void Separate(List<Collider2D> colliders, List<Rigidbody2D> bodies)
         {

@@ -154,12 +154,11 @@ namespace UnityEngine
                 if (!File.Exists(file)) return values;
                 try
                 {
-                    // Each value is stored as a type letter, ':' and the invariant text.
+                    // Each value is stored as a type letter ('i' or 's'), ':' and the invariant text.
                     foreach (var pair in JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file)))
                     {
                         string v = pair.Value.Substring(2);
-                        values[pair.Key] = pair.Value[0] == 'i' ? int.Parse(v, CultureInfo.InvariantCulture)
-                            : pair.Value[0] == 'f' ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
+                        values[pair.Key] = pair.Value[0] == 'i' ? int.Parse(v, CultureInfo.InvariantCulture) : (object)v;
                     }
                 }
                 catch (Exception e)
@@ -182,34 +181,16 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
-        public static int GetInt(string key) { return Get(key, 0); }
         public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-        public static float GetFloat(string key) { return Get(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
-        public static string GetString(string key) { return Get(key, ""); }
         public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-        public static void DeleteKey(string key)
-        {
-            if (Values.Remove(key)) Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
 
         public static void Save()
         {
             var stored = new Dictionary<string, string>();
             foreach (var pair in Values)
             {
-                string kind = pair.Value is int ? "i:" : pair.Value is float ? "f:" : "s:";
-                stored[pair.Key] = kind + (pair.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(pair.Value, CultureInfo.InvariantCulture));
+                stored[pair.Key] = (pair.Value is int ? "i:" : "s:") + Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
             }
             string file = PrefsFile;
             Directory.CreateDirectory(Path.GetDirectoryName(file));

@@ -24,8 +24,7 @@ public class ClimbTests
     {
         return new TestGame(1, g =>
         {
-            ObscuredPrefs.SetBool("Tutorial1", true);
-            ObscuredPrefs.SetBool("Tutorial2", true);
+            TestGame.SkipTutorials();
             prefs?.Invoke();
         });
     }

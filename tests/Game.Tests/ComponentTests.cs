@@ -10,11 +10,7 @@ public class ComponentTests
 {
     static TestGame Menu()
     {
-        var game = new TestGame(1, g =>
-        {
-            ObscuredPrefs.SetBool("Tutorial1", true);
-            ObscuredPrefs.SetBool("Tutorial2", true);
-        });
+        var game = new TestGame(1, g => TestGame.SkipTutorials());
         game.Run("wait 2");
         return game;
     }

@@ -15,8 +15,7 @@ public class EnemyTests
     {
         return new TestGame(seed, g =>
         {
-            ObscuredPrefs.SetBool("Tutorial1", true);
-            ObscuredPrefs.SetBool("Tutorial2", true);
+            TestGame.SkipTutorials();
             prefs?.Invoke(g);
         });
     }

@@ -5,12 +5,6 @@ using Xunit;
 
 public class LaunchTests
 {
-    static void SkipTutorials(TestGame g)
-    {
-        ObscuredPrefs.SetBool("Tutorial1", true);
-        ObscuredPrefs.SetBool("Tutorial2", true);
-    }
-
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
@@ -18,7 +12,7 @@ public class LaunchTests
     {
         using var game = new TestGame(1, g =>
         {
-            SkipTutorials(g);
+            TestGame.SkipTutorials();
             TestGame.Pref("Skull", 120);
             TestGame.Pref("GoldSkull", 30);
             TestGame.Pref("Soul", 7);
@@ -40,7 +34,7 @@ public class LaunchTests
     [Fact]
     public void TheRatePromptShowsOnceWhenTheMenuComesBack()
     {
-        using var game = new TestGame(1, SkipTutorials);
+        using var game = new TestGame(1, g => TestGame.SkipTutorials());
         game.Run("wait 2");
         UIManager.instance.isPleaseRate = true;
         game.Run("click button_Main_Inventory", "wait 1", "click button_Inventory_Back", "wait 0.1");
@@ -91,7 +85,7 @@ public class LaunchTests
     [Fact]
     public void TheOptionPanelOpensShowsCreditsAndCloses()
     {
-        using var game = new TestGame(1, SkipTutorials);
+        using var game = new TestGame(1, g => TestGame.SkipTutorials());
         game.Run("wait 2", "click button_Main_Option");
         Assert.True(TestGame.Find("obj_DarkScreen").activeSelf);
         Assert.Contains("text_Credits", game.Run("click button_Credits", "screen"));
@@ -111,7 +105,7 @@ public class LaunchTests
     {
         using var game = new TestGame(1, g =>
         {
-            SkipTutorials(g);
+            TestGame.SkipTutorials();
             ObscuredPrefs.SetString("Chest", "-1|");
         });
         game.Run("wait 2", "click button_Main_Option", "click button_Credits", "key Escape");
@@ -148,7 +142,7 @@ public class LaunchTests
     [Fact]
     public void InfinityModeStartsOnTheFirstTwoFloors()
     {
-        using var game = new TestGame(1, SkipTutorials);
+        using var game = new TestGame(1, g => TestGame.SkipTutorials());
         game.Run("wait 2", "click button_InfinityGameStart", "wait 3");
         Assert.True(TestGame.Game.isInfinityMode);
         Assert.Same(TestGame.Game.currentTower.arrFloor[1], TestGame.Game.infinityAIFloor);

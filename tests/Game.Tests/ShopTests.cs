@@ -15,8 +15,7 @@ public class ShopTests
     {
         var game = new TestGame(1, g =>
         {
-            ObscuredPrefs.SetBool("Tutorial1", true);
-            ObscuredPrefs.SetBool("Tutorial2", true);
+            TestGame.SkipTutorials();
             foreach (string[] kv in prefs.Select(p => p.Split(new[] { '=' }, 2)))
             {
                 if (int.TryParse(kv[1], out int n)) TestGame.Pref(kv[0], n);

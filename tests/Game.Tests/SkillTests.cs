@@ -26,8 +26,7 @@ public class SkillTests
     {
         var game = new TestGame(1, g =>
         {
-            ObscuredPrefs.SetBool("Tutorial1", true);
-            ObscuredPrefs.SetBool("Tutorial2", true);
+            TestGame.SkipTutorials();
             if (weapon != null) ObscuredPrefs.SetString("WeaponSaveData", weapon);
             TestGame.Pref("EquipedArmorNum", armor);
             TestGame.Pref("EquipedShieldNum", shield);

@@ -44,6 +44,13 @@ public sealed class TestGame : IDisposable
 
     public static PlayerController Player { get { return GameManager.instance.playerController; } }
 
+    /// <summary> Marks both tutorials as done, so the game starts without them. </summary>
+    public static void SkipTutorials()
+    {
+        CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool("Tutorial1", true);
+        CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool("Tutorial2", true);
+    }
+
     /// <summary> A flag or number stored as the game stores it. </summary>
     public static void Pref(string key, int value) { CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt(key, value); }
 
