@@ -481,6 +481,8 @@ public class UIManager : MonoBehaviour
 
         Dictionary<string, string> evenValue = new Dictionary<string, string>();
         AppsFlyer.trackRichEvent("TowerBreaker_Tutorial_End", evenValue);
+
+        ObscuredPrefs.SetBool("Tutorial2", true);
     }
 
     public void NextTutorial()

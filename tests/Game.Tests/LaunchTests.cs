@@ -68,7 +68,7 @@ public class LaunchTests
     }
 
     [Fact]
-    public void TutorialTwoPointsAtTheChestOnTheNextLaunchAndEndsOnAnyTap()
+    public void TutorialTwoPointsAtTheChestOnTheNextLaunchAndEndsForGoodOnAnyTap()
     {
         using var game = new TestGame(1, g =>
         {
@@ -80,6 +80,10 @@ public class LaunchTests
         game.Run("tap");
         Assert.DoesNotContain("panel_Tutorial", game.Screen());
         Assert.Contains("TowerBreaker_Tutorial_End", game.Log.ToString());
+
+        // Done for good: the next launch runs no tutorial.
+        GameHost.Start();
+        Assert.DoesNotContain("panel_Tutorial", game.Run("wait 3", "screen"));
     }
 
     [Fact]
