@@ -1,5 +1,5 @@
 // The start: it registers the game's scenes, loads the first one as the engine would, runs frames
-// and carries out the typed commands (click, down, up, drag, key, tap, wait, screen, quit).
+// and carries out the typed commands (click, down, up, type, drag, key, tap, wait, screen, quit).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -40,10 +40,11 @@ public static class GameHost
     {
         string[] parts = line.Trim().Split(new[] { ' ' }, 2);
         string arg = parts.Length > 1 ? parts[1].Trim() : "";
+        string[] typed = arg.Split(new[] { ' ' }, 2); // for "type": the field's name, then the text
         GameObject go = null;
-        if (parts[0] == "click" || parts[0] == "down" || parts[0] == "up")
+        if (parts[0] == "click" || parts[0] == "down" || parts[0] == "up" || parts[0] == "type")
         {
-            go = Find(arg);
+            go = Find(parts[0] == "type" ? typed[0] : arg);
             if (go == null || !go.activeInHierarchy)
             {
                 Out.WriteLine(go == null ? "no object named " + arg : arg + " is not shown");
@@ -74,6 +75,13 @@ public static class GameHost
             case "up":
                 foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
                 foreach (IPointerExitHandler h in go.GetComponents<IPointerExitHandler>()) h.OnPointerExit(data);
+                break;
+            case "type":
+                InputField field = go.GetComponent<InputField>();
+                if (field == null)
+                    Out.WriteLine(typed[0] + " is not a field");
+                else
+                    field.text = typed.Length > 1 ? typed[1] : "";
                 break;
             case "drag":
                 // A press that moves the pointer up by that many pixels over 0.5 s, then lets go.

@@ -293,6 +293,10 @@ public static class MainScene
         p.ts_Guard_Effect = Build.Obj("ts_Guard_Effect", go.transform, false).transform;
         p.ts_Guard_Effect.gameObject.AddComponent<AutoDeactive>().activeTime = 0.3f;
         p.obj_Regdoll = Build.Obj("obj_Regdoll", go.transform, false);
+        // The "Death" trigger's body is switched off in the same frame, so the ragdoll that replaces
+        // it carries the death clip, whose event screams.
+        p.obj_Regdoll.AddComponent<AnimationEvent>();
+        p.obj_Regdoll.AddComponent<Animator>().AddClip("Entry", 1f).Event(0f, "Play", "sound_effect_ending_male_scream");
         p.arrRg2D = Ragdoll(p.obj_Regdoll.transform, body.transform);
         p.ps_WeaponAura = Aura("ps_WeaponAura", go.transform);
         ShadowParts shadow = Build.Add<ShadowParts>("Shadow", go.transform);

@@ -39,9 +39,11 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) { Add(call); }
         public void RemoveListener(UnityAction call) { Remove(call); }
 
+        // As in the engine, a listener's exception is logged and the other listeners still run.
         public void Invoke()
         {
-            foreach (Delegate d in calls.ToArray()) ((UnityAction)d)();
+            foreach (Delegate d in calls.ToArray())
+                try { ((UnityAction)d)(); } catch (Exception e) { Debug.LogException(e); }
         }
     }
 
@@ -53,7 +55,8 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
-            foreach (Delegate d in calls.ToArray()) ((UnityAction<T0>)d)(arg0);
+            foreach (Delegate d in calls.ToArray())
+                try { ((UnityAction<T0>)d)(arg0); } catch (Exception e) { Debug.LogException(e); }
         }
     }
 }

@@ -250,8 +250,7 @@ public class ClimbTests
         // A one-hit weapon clears floor 10 (a middle floor with its chest); floor 11 is lost.
         using var game = NewGame(() => ObscuredPrefs.SetString("WeaponSaveData", "0/0/2/0/0/0/CLAW_NAME_NORMAL_T0/1/1000/1000/1000/0/0/0/0/0/0|"));
         game.Run("wait 2");
-        TestGame.Find<InputField>("input_Floor").text = "10";
-        game.Run("click button_Debug_GameStart", "wait 3");
+        game.Run("type input_Floor 10", "click button_Debug_GameStart", "wait 3");
         ClearFloor(game);
         game.Run("tap", "wait 5");
         int run = Ui.resultSkullCount;
@@ -260,6 +259,10 @@ public class ClimbTests
         GameManager main = TestGame.Game;
 
         Die(game);
+        // The ragdoll's clip event screams, lower than the other sounds.
+        game.Run("wait 0.05");
+        Assert.Equal("sound_effect_ending_male_scream", SoundManager.instance.source_Effect.clip.name);
+        Assert.Equal(0.5f, SoundManager.instance.source_Effect.pitch);
         string result = game.Run("wait 6", "screen");
         float x = X(Player);
         game.Run("click button_Dash", "wait 0.5");
@@ -345,18 +348,27 @@ public class ClimbTests
     }
 
     [Theory]
-    [InlineData("21", 0, 20)]
+    [InlineData("20", 0, 19)]
     [InlineData("112", 1, 0)]
     public void DebugGameStartStartsAtTheTypedOneBasedFloor(string typed, int tower, int floor)
     {
         using var game = NewGame();
         game.Run("wait 2");
-        TestGame.Find<InputField>("input_Floor").text = typed;
-        string screen = game.Run("click button_Debug_GameStart", "wait 3", "screen");
+        string screen = game.Run("type input_Floor " + typed, "click button_Debug_GameStart", "wait 3", "screen");
         Assert.Equal(tower, TestGame.Game.towerCount);
         Assert.Equal(floor, TestGame.Game.floorCount);
         Assert.Contains(string.Format("text_InGameFloorCount: {0}F", floor + 1), screen);
         Assert.Contains("button_Attack", screen);
         Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void DebugGameStartWithAnEmptyFieldLogsTheErrorAndTheMenuGoesOn()
+    {
+        using var game = NewGame();
+        game.Run("wait 2");
+        Assert.True(GameHost.Run("click button_Debug_GameStart"));
+        Assert.Contains(Engine.Errors, e => e.Contains("FormatException"));
+        Assert.Contains("button_Tower0", game.Run("click button_Main_World", "wait 0.5", "screen"));
     }
 }

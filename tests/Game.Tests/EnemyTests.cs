@@ -22,8 +22,7 @@ public class EnemyTests
 
     static void StartAt(TestGame game, string floor)
     {
-        TestGame.Find<InputField>("input_Floor").text = floor;
-        game.Run("click button_Debug_GameStart");
+        game.Run("type input_Floor " + floor, "click button_Debug_GameStart");
     }
 
     /// <summary> Gives every slot of the floors' named table the one prefab, so that kind spawns. </summary>

@@ -34,8 +34,7 @@ public class SkillTests
         });
         game.Run("wait 2");
         if (quick) Quick();
-        TestGame.Find<InputField>("input_Floor").text = floor.ToString();
-        game.Run("click button_Debug_GameStart", $"wait {wait}");
+        game.Run("type input_Floor " + floor, "click button_Debug_GameStart", $"wait {wait}");
         return game;
     }
 
