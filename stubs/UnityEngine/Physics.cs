@@ -170,7 +170,8 @@ namespace UnityEngine
         [SerializeField] RigidbodyType2D m_BodyType;
         [SerializeField] float m_GravityScale = 1f;
         Vector2? moveTo;
-        // Where the body stood before this physics step: a pair is pushed back to the side it came from.
+        // Where the body stood after the last physics step (or when it came alive): a pair is pushed
+        // back to the side it came from, also after the body was set somewhere in between.
         internal Vector2 before;
 
         public Vector2 velocity { get; set; }
@@ -201,9 +202,10 @@ namespace UnityEngine
             velocity = v;
         }
 
+        internal override void LiveChanged(bool live) { before = position; }
+
         internal void Simulate(float dt)
         {
-            before = position;
             if (m_BodyType == RigidbodyType2D.Static)
             {
                 moveTo = null;
@@ -274,7 +276,7 @@ namespace UnityEngine
                         if (a.isTrigger || b.isTrigger || ignored[a.go.layer, b.go.layer]) continue;
                         Vector2 push = a.Penetration(b);
                         if (push.sqrMagnitude == 0f) continue;
-                        // A body that went past the other's middle this step goes back the way it came.
+                        // A body that went past the other's middle since the last step goes back the way it came.
                         float side = (center[i].x - Moved(bodies[i]).x) - (center[j].x - Moved(bodies[j]).x);
                         if (push.x != 0f && side * push.x < 0f)
                             push.x = Math.Sign(side) * (half[i].x + half[j].x + Math.Abs(center[i].x - center[j].x));
@@ -333,6 +335,10 @@ namespace UnityEngine
                 }
             }
             Separate(colliders, bodies);
+            foreach (Component c in Engine.components)
+            {
+                if (c is Rigidbody2D rb) rb.before = rb.position;
+            }
             var now = new HashSet<(Collider2D, Collider2D)>();
             var entered = new List<(Collider2D, Collider2D)>();
             Vector2[] center, half;

@@ -180,6 +180,21 @@ public class ClimbTests
         Assert.Empty(Engine.Errors);
     }
 
+    [Fact]
+    public void AGuardSnapOntoAMinionOnTheStartLineLeavesTheMinionInFront()
+    {
+        using var game = NewGame();
+        Climb(game);
+        // The player stands behind the start line with its front minion on the line: the guard
+        // snaps the player onto the line, past the minion's middle.
+        CharacterController first = Nearest;
+        Player.transform.position = new Vector3(-2.8f, Player.transform.position.y, Player.transform.position.z);
+        first.transform.position = new Vector3(-2.45f, first.transform.position.y, first.transform.position.z);
+        game.Run("down button_Deffense", "up button_Deffense", "wait 0.05");
+        Assert.True(X(first) > X(Player));
+        Assert.Empty(Engine.Errors);
+    }
+
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
