@@ -57,7 +57,7 @@ public static class MainScene
         pool.poolData = ScriptableObject.CreateInstance<PoolData>();
         Pool("Monster", Monster<Monster>("Monster", 1.2f, 1), 170, pool);
         Pool("Monster2", Monster<Monster>("Monster2", 1.2f, 2), 40, pool);
-        Pool("Chest", ChestPrefab(), 3, pool);
+        Pool("Chest", ChestPrefab(), 6, pool); // one for each floor that the tower holds
         Pool("Blood", Effect("Blood", 0.5f), 20, pool);
         Pool("DamageEffect", DamageEffect(), 30, pool);
         Pool("GoldSkull", Effect("GoldSkull", 0f), 30, pool);
@@ -355,6 +355,9 @@ public static class MainScene
         go.layer = Layer(layer);
         c = go.AddComponent<T>();
         c.rb = Build.Body(go, bodyType);
+        // Enemies come to rest unless something drives them (a velocity left over from a pause
+        // dies away).
+        c.rb.drag = 2f;
         return go;
     }
 

@@ -163,12 +163,14 @@ namespace UnityEngine
         internal override float Cast(Vector2 origin, Vector2 dir, float r) { return RayCircle(origin, dir, Center, Radius + r); }
     }
 
-    // Moves its transform each physics step: Dynamic bodies fall by gravity * gravityScale,
-    // velocity and angularVelocity (degrees/s about z) are integrated, Static bodies stay.
+    // Moves its transform each physics step: Dynamic bodies fall by gravity * gravityScale and are
+    // slowed by drag, velocity and angularVelocity (degrees/s about z) are integrated, Static
+    // bodies stay.
     public class Rigidbody2D : Component
     {
         [SerializeField] RigidbodyType2D m_BodyType;
         [SerializeField] float m_GravityScale = 1f;
+        [SerializeField] float m_LinearDrag;
         Vector2? moveTo;
         // Where the body stood after the last physics step (or when it came alive): a pair is pushed
         // back to the side it came from, also after the body was set somewhere in between.
@@ -178,6 +180,7 @@ namespace UnityEngine
         public float angularVelocity { get; set; }
         public RigidbodyType2D bodyType { get { return m_BodyType; } set { m_BodyType = value; } }
         public float gravityScale { get { return m_GravityScale; } set { m_GravityScale = value; } }
+        public float drag { get { return m_LinearDrag; } set { m_LinearDrag = value; } }
 
         public Vector2 position
         {
@@ -214,6 +217,8 @@ namespace UnityEngine
             if (m_BodyType == RigidbodyType2D.Dynamic) velocity += Physics2D.gravity * (m_GravityScale * dt);
             if (moveTo.HasValue) position = moveTo.Value;
             else position += velocity * dt;
+            // After the move, so a velocity that a script sets every frame moves the body in full.
+            if (m_BodyType == RigidbodyType2D.Dynamic) velocity *= 1f / (1f + dt * m_LinearDrag);
             moveTo = null;
             if (angularVelocity != 0f) transform.rotation = Quaternion.AngleAxis(angularVelocity * dt, Vector3.forward) * transform.rotation;
         }

@@ -195,6 +195,22 @@ public class ClimbTests
         Assert.Empty(Engine.Errors);
     }
 
+    [Fact]
+    public void AMinionTakenAgainAfterAPausedWalkStaysOnItsSpot()
+    {
+        using var game = NewGame();
+        Climb(game);
+        // A minion of the floor above, paused mid-walk (as a skill or the pause menu does), is set
+        // up again as the floor does with a pooled one: the walk it resumes dies away.
+        CharacterController minion = TestGame.Game.currentTower.arrFloor[1].arrMonster[0];
+        minion.rb.velocity = new Vector2(-0.65f, 0f);
+        minion.Pause();
+        minion.Initialize();
+        float x = X(minion);
+        game.Run("wait 3");
+        Assert.InRange(X(minion), x - 0.5f, x);
+    }
+
     [Theory]
     [InlineData(true)]
     [InlineData(false)]

@@ -162,6 +162,29 @@ public class EnemyTests
         Assert.Empty(Engine.Errors);
     }
 
+    [Fact]
+    public void EveryFloorThatTheTowerHoldsCanHaveItsChestAtOnce()
+    {
+        using var game = New(1, g => TestGame.Pref("EquipedShieldNum", 1));
+        game.Run("wait 2");
+        DataManager.instance.ENEMY_GROW_HP_BY_FLOOR[0] = 0f;
+        InventoryManager.instance.arrShieldPassiveSkillData[1].GetComponent<ShieldSkill_SkullCollector>().skullBonus = 0.7f;
+        StartAt(game, "1");
+        game.Run("wait 3");
+        // From the third floor on every floor is a chest floor; a new floor is set up before the
+        // one two below gives its chest back.
+        for (int i = 0; i < 4; i++)
+        {
+            Spam(game);
+            game.Run("click button_Dash", "wait 0.5", "click button_Dash", "wait 0.5");
+            for (int j = 0; j < 5 && Current.chest != null && Current.chest.currentHP > 0f; j++)
+                game.Run("click button_Attack", "wait 0.4");
+            game.Run("wait 1.5", "tap", "wait 5");
+        }
+        Assert.Equal(3, TestGame.Game.currentTower.arrFloor.Count(f => f.chest != null && f.chest.gameObject.activeSelf));
+        Assert.Empty(Engine.Errors);
+    }
+
     [Theory]
     [InlineData("111", typeof(Boss), 0, 100003, 0, false, 1, true)]
     [InlineData("333", typeof(Boss_T3), 2, 100005, 2, false, 3, true)]
