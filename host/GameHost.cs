@@ -41,13 +41,14 @@ public static class GameHost
         string[] parts = line.Trim().Split(new[] { ' ' }, 2);
         string arg = parts.Length > 1 ? parts[1].Trim() : "";
         string[] typed = arg.Split(new[] { ' ' }, 2); // for "type": the field's name, then the text
+        string name = parts[0] == "type" ? typed[0] : arg;
         GameObject go = null;
         if (parts[0] == "click" || parts[0] == "down" || parts[0] == "up" || parts[0] == "type")
         {
-            go = Find(parts[0] == "type" ? typed[0] : arg);
+            go = Find(name);
             if (go == null || !go.activeInHierarchy)
             {
-                Out.WriteLine(go == null ? "no object named " + arg : arg + " is not shown");
+                Out.WriteLine(go == null ? "no object named " + name : name + " is not shown");
                 return true;
             }
         }
@@ -79,7 +80,7 @@ public static class GameHost
             case "type":
                 InputField field = go.GetComponent<InputField>();
                 if (field == null)
-                    Out.WriteLine(typed[0] + " is not a field");
+                    Out.WriteLine(name + " is not a field");
                 else
                     field.text = typed.Length > 1 ? typed[1] : "";
                 break;

@@ -340,9 +340,9 @@ namespace UnityEngine
                 }
             }
             Separate(colliders, bodies);
-            foreach (Component c in Engine.components)
+            foreach (Rigidbody2D rb in bodies)
             {
-                if (c is Rigidbody2D rb) rb.before = rb.position;
+                if (rb != null) rb.before = rb.position;
             }
             var now = new HashSet<(Collider2D, Collider2D)>();
             var entered = new List<(Collider2D, Collider2D)>();

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -43,6 +42,14 @@ public class EnemyTests
     static void Spam(TestGame game, bool named = true)
     {
         for (int i = 0; i < 80 && (!Current.IsClearMonsterLine() || named && Current.listNamed.Any(n => !(n is Chest) && n.currentHP > 0f)); i++)
+            game.Run("click button_Attack", "wait 0.4");
+    }
+
+    /// <summary> Runs up to the floor's chest and hits it until it breaks. </summary>
+    static void BreakChest(TestGame game)
+    {
+        game.Run("click button_Dash", "wait 0.5", "click button_Dash", "wait 0.5");
+        for (int i = 0; i < 5 && Current.chest.currentHP > 0f; i++)
             game.Run("click button_Attack", "wait 0.4");
     }
 
@@ -151,9 +158,7 @@ public class EnemyTests
         Assert.Equal(climbs > 0, Current.isChestFloor);
         Assert.Equal(climbs > 0 ? 0 : 2, NamedIcons);
         Spam(game);
-        game.Run("click button_Dash", "wait 0.5", "click button_Dash", "wait 0.5");
-        for (int i = 0; i < 5 && Current.chest.currentHP > 0f; i++)
-            game.Run("click button_Attack", "wait 0.4");
+        BreakChest(game);
 
         Assert.Equal(chest + "|", ObscuredPrefs.GetString("Chest", ""));
         Assert.Equal(new[] { chest }, UIManager.instance.listResultChestNum);
@@ -176,9 +181,7 @@ public class EnemyTests
         for (int i = 0; i < 4; i++)
         {
             Spam(game);
-            game.Run("click button_Dash", "wait 0.5", "click button_Dash", "wait 0.5");
-            for (int j = 0; j < 5 && Current.chest != null && Current.chest.currentHP > 0f; j++)
-                game.Run("click button_Attack", "wait 0.4");
+            if (Current.chest != null) BreakChest(game);
             game.Run("wait 1.5", "tap", "wait 5");
         }
         Assert.Equal(3, TestGame.Game.currentTower.arrFloor.Count(f => f.chest != null && f.chest.gameObject.activeSelf));
