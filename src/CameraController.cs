@@ -64,6 +64,7 @@ public class CameraController : MonoBehaviour
 	public void SetSize(float size, int followerLevel)
 	{
 		StopAllCoroutines();
+		cam.transform.position = originPosInFloor;
 		StartCoroutine(OrthoSizeCoroutine(size, followerLevel));
 	}
 	System.Collections.IEnumerator OrthoSizeCoroutine(float size, int followerLevel)

@@ -331,6 +331,8 @@ using System.Text;
             {
                 armor.level = 1;
             }
+
+            SendDevilPowerAnalytics();
         }
         else
         {
@@ -351,6 +353,8 @@ using System.Text;
             {
                 armor.count = 0;
                 armor.level += 1;
+
+                SendDevilPowerAnalytics();
             }
         }
 

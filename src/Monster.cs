@@ -70,6 +70,7 @@ public class Monster : CharacterController {
 	
 	private void OnDisable() {
 		StopAllCoroutines();
+		iEnumeratorAttack = null;
 	}
 	
 	public override void Initialize() {

@@ -55,7 +55,8 @@ public class Named : Monster {
 					if(isSkillCasted == false) {
 						StartCoroutine(CastPassiveSkillCoroutine());
 					}
-					break;
+					// One cast applies every passive.
+					return;
 			}
 		}
 	}

@@ -21,6 +21,7 @@ public class Named_Sturner : Monster {
 	public override void Initialize() {
 		base.Initialize();
 		moveSpeed = originMoveSpeed;
+		isBomb = false;
 	}
 	
 	public override void Death() {

@@ -256,7 +256,7 @@ public class Pet : MonoBehaviour
 
                 for (int i = 0; i < 3; i++)
                 {
-                    if (GameManager.instance.currentFloor.timeFactor != 0 || !GameManager.instance.playerController.isWallCollision || GameManager.instance.playerController.currentHP > 0)
+                    if (GameManager.instance.currentFloor.timeFactor != 0 && !GameManager.instance.playerController.isWallCollision && GameManager.instance.playerController.currentHP > 0)
                     {
                         var hits = Physics2D.CircleCastAll(arrObj_MultiAttackEffect[i].transform.position, 0.5f, Vector2.zero, 0f, (1 << LayerMask.NameToLayer("Monster")) | (1 << LayerMask.NameToLayer("Named")));
 

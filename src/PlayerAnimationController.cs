@@ -58,7 +58,7 @@ public class PlayerAnimationController : MonoBehaviour
         if (controller != null)
         {
             ((PlayerController)controller).ani_AttackEffectDown.SetTrigger("Attack");
-            ((PlayerController)controller).ani_AttackEffectDown.transform.position = GameManager.instance.playerController.transform.position + swordAttack2Pos;
+            ((PlayerController)controller).ani_AttackEffectDown.transform.position = GameManager.instance.playerController.transform.position + swordAttack3Pos;
         }
     }
 
@@ -68,7 +68,7 @@ public class PlayerAnimationController : MonoBehaviour
         if (controller != null)
         {
             ((PlayerController)controller).ani_AttackEffectUp.SetTrigger("Attack");
-            ((PlayerController)controller).ani_AttackEffectUp.transform.position = GameManager.instance.playerController.transform.position + swordAttack3Pos;
+            ((PlayerController)controller).ani_AttackEffectUp.transform.position = GameManager.instance.playerController.transform.position + swordAttack2Pos;
         }
     }
 

@@ -81,6 +81,7 @@ public class PlayerController : CharacterController
     public float critical;
     int enchant;
     Vector3 originPos;
+    float originGravityScale;
 
     Monster target;
     IEnumerator iEnumeratorGage;
@@ -129,6 +130,7 @@ public class PlayerController : CharacterController
         UIManager.instance.SetHP((int)_currentHP, (int)hp);
 
         originPos = transform.position;
+        originGravityScale = rb.gravityScale;
 
         // One bubble counter per skill: 0 dash (armor), 1 defense (shield), 2 attack (weapon).
         arrBubbleCount = new int[3];
@@ -154,6 +156,9 @@ public class PlayerController : CharacterController
         arrSkillCurrentGage[2] = 0;
 
         transform.position = originPos;
+        // Undoes DeathCoroutine, which switches the collider off and gravity to 0.
+        GetComponent<Collider2D>().enabled = true;
+        rb.gravityScale = originGravityScale;
                 
         // Equipment is re-read from the inventory each run, so gear changes between runs take
         // effect.
@@ -172,6 +177,7 @@ public class PlayerController : CharacterController
 
         // Aura color tiers step every 5 enchant levels; below 5 the aura sprite emitter is turned
         // off.
+        ps_WeaponAura.GetComponent<SpriteToParticles>().enabled = true;
         if(enchant < 5)
         {
             ps_WeaponAura.GetComponent<SpriteToParticles>().enabled = false;

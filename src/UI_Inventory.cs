@@ -332,7 +332,7 @@ public class UI_Inventory : MonoBehaviour
         {
             arrButtonArmorSlot[i].interactable = (InventoryManager.instance.listArmor[i] as Armor).level > 0;
 
-            arrImage_ArmorTierFrame[(int)InventoryManager.instance.listArmor[i].grade].fillAmount += (InventoryManager.instance.listArmor[i] as Armor).level > 0 ? 1f / InventoryManager.instance.GetGradeTotalCount(ITEM_TYPE.SHIELD, InventoryManager.instance.listArmor[i].grade) : 0;
+            arrImage_ArmorTierFrame[(int)InventoryManager.instance.listArmor[i].grade].fillAmount += (InventoryManager.instance.listArmor[i] as Armor).level > 0 ? 1f / InventoryManager.instance.GetGradeTotalCount(ITEM_TYPE.ARMOR, InventoryManager.instance.listArmor[i].grade) : 0;
         }
 
         if ((InventoryManager.instance.listArmor[InventoryManager.instance.listArmor.Count - 1] as Armor).level > 0)
@@ -395,7 +395,7 @@ public class UI_Inventory : MonoBehaviour
             SelectSlot(ITEM_TYPE.SHIELD, selectedShieldNum);
             SetInfo(selectedItem);
 
-            button_Disassemble.interactable = selectedShieldNum != equipedWeaponNum;
+            button_Disassemble.interactable = selectedWeaponNum != equipedWeaponNum;
         }
     }
 
@@ -1258,8 +1258,8 @@ public class UI_Inventory : MonoBehaviour
         }
 
         obj_WeaponButtons.SetActive(state == (int)INVENTORY_STATE.WEAPON);
-        // Every tab after the weapon tab shows the shield/armor chest button.
-        obj_ShieldAndArmorButtons.SetActive(state > (int)INVENTORY_STATE.WEAPON);
+        // The shield and armor tabs show the shield/armor chest button.
+        obj_ShieldAndArmorButtons.SetActive(state == (int)INVENTORY_STATE.SHIELD || state == (int)INVENTORY_STATE.ARMOR);
 
         text_InfoEnchant.enabled = state == (int)INVENTORY_STATE.WEAPON;
 

@@ -54,6 +54,8 @@ public class UI_WorldMap : MonoBehaviour {
 	public void ShowTower(int towerNum)
 	{
 		this.selectedTowerNum = towerNum;
+		// Stops the countdown of a tower shown before.
+		StopAllCoroutines();
 		
 		for(int i=0;i<arrObj_BossCharacter.Length;i++)
 		{

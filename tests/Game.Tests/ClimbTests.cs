@@ -99,6 +99,23 @@ public class ClimbTests
         Assert.Empty(Engine.Errors);
     }
 
+    [Fact]
+    public void AnotherCoolingTowerKeepsItsOwnCountdownWhenTheFirstOneRunsOut()
+    {
+        using var game = NewGame(() =>
+        {
+            TestGame.Pref("LastTowerCount", 1);
+            ObscuredPrefs.SetString("BossKilledTime0", DateTime.Now.AddMinutes(-30).AddSeconds(2).ToString());
+            ObscuredPrefs.SetString("BossKilledTime1", DateTime.Now.AddMinutes(-5).ToString());
+        });
+        game.Run("wait 2", "click button_Main_World", "wait 0.5", "click button_Tower0", "wait 0.5", "click button_Tower1", "wait 0.5");
+        System.Threading.Thread.Sleep(3000); // tower 0's boss is back meanwhile (the countdown reads the clock)
+        string screen = game.Run("wait 1.5", "click button_Floor0", "screen");
+        Assert.Contains("text_CooltimeCount: 2", screen);
+        Assert.Contains("text_Popup: " + JsonManager.instance.GetLanguageText("BOSS_RESPAWN"), screen);
+        Assert.False(TestGame.Game.isBossEnable);
+    }
+
     [Theory]
     [InlineData(null, 3f, false)]
     [InlineData("0/0/2/0/0/0/CLAW_NAME_NORMAL_T0/1/30/30/30/1/1/1/0/0/0|", 30f, true)]
@@ -209,6 +226,40 @@ public class ClimbTests
         float x = X(minion);
         game.Run("wait 3");
         Assert.InRange(X(minion), x - 0.5f, x);
+    }
+
+    [Fact]
+    public void AMinionPutAwayMidAttackAttacksAgainWhenTakenAgain()
+    {
+        using var game = NewGame();
+        Climb(game);
+        // The pool switches a walking minion off and hands it out again, as the floors do.
+        CharacterController minion = Nearest;
+        Assert.True(minion.isMoving);
+        minion.gameObject.SetActive(false);
+        minion.gameObject.SetActive(true);
+        minion.Initialize();
+        float x = X(minion);
+        minion.SetAttack();
+        game.Run("wait 0.3");
+        Assert.True(minion.isMoving);
+        Assert.True(X(minion) < x);
+    }
+
+    [Fact]
+    public void AGameStartAfterDeathRevivesThePlayerWithItsCollider()
+    {
+        using var game = NewGame();
+        Climb(game);
+        float gravity = Player.rb.gravityScale;
+        Player.HitDamage(HIT.MISS, 3f);
+        game.Run("wait 2.5");
+        Assert.False(Player.GetComponent<Collider2D>().enabled);
+
+        TestGame.Game.GameStart(); // the game-start event: Initialize revives the player
+        Assert.Equal(3f, Player.currentHP);
+        Assert.True(Player.GetComponent<Collider2D>().enabled);
+        Assert.Equal(gravity, Player.rb.gravityScale);
     }
 
     [Theory]

@@ -142,6 +142,24 @@ public class ComponentTests
     }
 
     [Fact]
+    public void TheSwordsUpAndDownEffectsShowAtTheirOwnPlacesBesideThePlayer()
+    {
+        using var game = Menu();
+        PlayerController player = TestGame.Player;
+        player.ani_AttackEffectUp.transform.localPosition = new Vector3(0.8f, 0.9f, 0f);
+        player.ani_AttackEffectDown.transform.localPosition = new Vector3(0.8f, 0.2f, 0f);
+        PlayerAnimationController events = player.ts_Body.GetComponent<PlayerAnimationController>();
+        events.SendMessage("Start"); // measures the offsets, as at the scene's start
+        player.ani_AttackEffectUp.transform.localPosition = Vector3.zero;
+        player.ani_AttackEffectDown.transform.localPosition = Vector3.zero;
+
+        events.AttackEffect_Up();
+        events.AttackEffect_Down();
+        Assert.Equal(0.9f, player.ani_AttackEffectUp.transform.localPosition.y, 3);
+        Assert.Equal(0.2f, player.ani_AttackEffectDown.transform.localPosition.y, 3);
+    }
+
+    [Fact]
     public void AHitFlashesTheChromaticAberration()
     {
         using var game = Menu();

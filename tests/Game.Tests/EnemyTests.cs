@@ -136,6 +136,28 @@ public class EnemyTests
         Assert.Empty(Engine.Errors);
     }
 
+    [Fact]
+    public void ABomberKilledWhileItsBombIsArmedWalksInAgainWhenSetUpAgain()
+    {
+        using var game = New();
+        game.Run("wait 2");
+        OnlyNamed("Named_Bomber");
+        StartAt(game, "20");
+        Named_Sturner bomber = null;
+        for (int i = 0; i < 400 && bomber == null; i++)
+        {
+            game.Run("wait 0.05");
+            bomber = Current.listNamed.OfType<Named_Sturner>().FirstOrDefault(b => b.obj_Bomb_Effect.activeSelf);
+        }
+        // The blast shows half a second before it lands: the bomb is still armed.
+        bomber.HitDamage(HIT.NORMAL, bomber.currentHP);
+        bomber.transform.localPosition = new Vector3(4f, 0f, 0f); // where the floor puts a named
+        bomber.Initialize();
+        bomber.SetAttack();
+        game.Run("wait 0.1");
+        Assert.True(bomber.isMoving);
+    }
+
     [Theory]
     [InlineData("10", "Named_Priest", 0, 100001)] // middle floor: named and chest
     [InlineData("1", "Named_Assassin", 2, 100000)] // the third floor of a run may be a chest floor
