@@ -447,7 +447,7 @@ public class Floor : MonoBehaviour
         {
             // Random.Range with ints excludes the upper bound, so passive is 1, 2 or 3.
             int passive = Random.Range(1, 4);
-            ((Named)(object)named).passive.Add((NAMED_PASSIVE_SKILL)passive);
+            ((Named)named).passive.Add((NAMED_PASSIVE_SKILL)passive);
             listNamedPassive.Add((NAMED_PASSIVE_SKILL)passive);
         }
     }
@@ -462,7 +462,7 @@ public class Floor : MonoBehaviour
         CharacterController named = ts_Named.GetComponent<CharacterController>();
         listNamed.Add(named);
 
-        float hpFactor = ((Monster)(object)listNamed[listNamed.Count - 1]).hpFactor;
+        float hpFactor = ((Monster)listNamed[listNamed.Count - 1]).hpFactor;
         listNamed[listNamed.Count - 1].hp = monsterHP * hpFactor;
         listNamed[listNamed.Count - 1].BroadcastMessage("Initialize", SendMessageOptions.DontRequireReceiver);
 
@@ -475,7 +475,7 @@ public class Floor : MonoBehaviour
             {
                 passive = Random.Range(1, 4);
             }
-            ((Named)(object)named).passive.Add((NAMED_PASSIVE_SKILL)passive);
+            ((Named)named).passive.Add((NAMED_PASSIVE_SKILL)passive);
             listNamedPassive.Add((NAMED_PASSIVE_SKILL)passive);
         }
 
@@ -880,7 +880,7 @@ public class Floor : MonoBehaviour
     {
         for (int i = 0; i < arrMonster.Length; i++)
         {
-            ((Monster)(object)arrMonster[i]).SetMultiflyMoveSpeed(factor);
+            ((Monster)arrMonster[i]).SetMultiflyMoveSpeed(factor);
         }
         for (int i = 0; i < listNamed.Count; i++)
         {
@@ -889,7 +889,7 @@ public class Floor : MonoBehaviour
             if(listNamed[i].GetType() != typeof(Chest)
                 && listNamed[i].GetType() == typeof(Monster))
             {
-                ((Monster)(object)listNamed[i]).SetMultiflyMoveSpeed(factor);
+                ((Monster)listNamed[i]).SetMultiflyMoveSpeed(factor);
             }
         }
     }

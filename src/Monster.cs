@@ -234,7 +234,7 @@ public class Monster : CharacterController {
 		}
 		PoolManager.instance.ActivateObject("Blood", transform.position + Vector3.back + Vector3.up * 0.5f + (Vector3)(Random.insideUnitCircle * 0.25f), null);
 		_currentHP -= damage;
-		ShowDamageText(damage, hit == HIT.CRITICAL ? true : false);
+		ShowDamageText(damage, hit == HIT.CRITICAL);
 		// Returns true only for the hit that brings HP to 0 or below.
 		if(_currentHP <= 0f) {
 			Death();

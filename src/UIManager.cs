@@ -965,8 +965,8 @@ public class UIManager : MonoBehaviour
         text_BossPackageWeaponName.text = JsonManager.instance.GetLanguageText(arrWeaponName[bossPackageNum]);
         // Level shown is (n + 1) * 6, the same level AddEpicWeapon gives the weapon.
         text_BossPackageWeaponLevel.text = string.Format("<color=white>Lv.{0}</color> {1}", (bossPackageNum + 1) * 6, JsonManager.instance.GetLanguageText("EPIC"));
-        text_BossPackageWeaponMaxDmg.text = string.Format(string.Format("<color=white>MAX DMG</color> {0}", arrDamage[bossPackageNum]));
-        text_BossPackageWeaponMaxCri.text = string.Format(string.Format("<color=white>MAX CRI</color> {0:F1}%", arrCritic[bossPackageNum]));
+        text_BossPackageWeaponMaxDmg.text = string.Format("<color=white>MAX DMG</color> {0}", arrDamage[bossPackageNum]);
+        text_BossPackageWeaponMaxCri.text = string.Format("<color=white>MAX CRI</color> {0:F1}%", arrCritic[bossPackageNum]);
         text_BossPackageWeaponSkillName.text = JsonManager.instance.GetLanguageText(string.Format("EPIC_SKILL_{0}", bossPackageNum + 1));
         text_BossPackagePrice.text = arrPrice[bossPackageNum];
 
@@ -2080,6 +2080,6 @@ public class UIManager : MonoBehaviour
         }
 
         SoundManager.instance.Play("ui_looting_laning");
-        PoolManager.instance.DeactivateObject("GoldSkull", (t.gameObject).name);
+        PoolManager.instance.DeactivateObject("GoldSkull", t.gameObject.name);
     }
 }
