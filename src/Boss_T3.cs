@@ -105,12 +105,11 @@ public class Boss_T3 : CharacterController
 
 		obj_RegDoll.SetActive(false);
 
-		// This local arrSR holds the ragdoll sprites, not the field of the same name, and undoes
-		// the darkening left by DeathCoroutine.
-		var arrSR = obj_RegDoll.GetComponentsInChildren<SpriteRenderer>();
-		for (int i = 0; i < arrSR.Length; i++)
+		// Undoes the darkening that DeathCoroutine leaves on the ragdoll sprites.
+		var arrSR_RegDoll = obj_RegDoll.GetComponentsInChildren<SpriteRenderer>();
+		for (int i = 0; i < arrSR_RegDoll.Length; i++)
 		{
-			arrSR[i].color = Color.white;
+			arrSR_RegDoll[i].color = Color.white;
 		}
 	}
 
@@ -217,16 +216,16 @@ public class Boss_T3 : CharacterController
 		ts_Box.gameObject.SetActive(true);
 
 		var color = Color.white;
-		var arrSR = obj_RegDoll.GetComponentsInChildren<SpriteRenderer>();
+		var arrSR_RegDoll = obj_RegDoll.GetComponentsInChildren<SpriteRenderer>();
 		while (t < 1f)
 		{
 			color.r = Mathf.Lerp(1f, 0.5f, t);
 			color.g = Mathf.Lerp(1f, 0.5f, t);
 			color.b = Mathf.Lerp(1f, 0.5f, t);
 
-			for (int i = 0; i < arrSR.Length; i++)
+			for (int i = 0; i < arrSR_RegDoll.Length; i++)
 			{
-				arrSR[i].color = color;
+				arrSR_RegDoll[i].color = color;
 			}
 
 			// Each frame closes a share of the remaining distance, so the chest eases in and may

@@ -524,7 +524,7 @@ public class Floor : MonoBehaviour
     public void StopMonsterAttack()
     {
         isEnemyAttacking = false;
-        int aaa = 0;
+        int stoppedCount = 0;
         // Surviving monsters are stopped in a line right of the player; the gap grows each step,
         // so offsets are 0, 0.5, 1.5, 3.0 from the start.
         Vector3 pos = GameManager.instance.playerController.transform.position + Vector3.right * 0.5f;
@@ -532,10 +532,9 @@ public class Floor : MonoBehaviour
         {
             if (arrMonster[i].currentHP > 0f)
             {
-                float xxx = 0.5f * aaa;
-                pos.x += xxx;
+                pos.x += 0.5f * stoppedCount;
                 arrMonster[i].Stop(pos);
-                aaa++;
+                stoppedCount++;
             }
         }
         for (int i = 0; i < listNamed.Count; i++)

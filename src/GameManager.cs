@@ -91,13 +91,13 @@ public class GameManager : MonoBehaviour
         // iPhoneXCameraOrthoSize.
         if ((float)Screen.height / (float)Screen.width > 2.0f)
         {
-            Camera[] array = FindObjectsOfType<Camera>();
-            for (int i = 0; i < array.Length; i++)
+            Camera[] cameras = FindObjectsOfType<Camera>();
+            for (int i = 0; i < cameras.Length; i++)
             {
-                if (array[i].gameObject.CompareTag("UI"))
+                if (cameras[i].gameObject.CompareTag("UI"))
                     continue;
 
-                array[i].orthographicSize = iPhoneXCameraOrthoSize;
+                cameras[i].orthographicSize = iPhoneXCameraOrthoSize;
             }
         }        
 

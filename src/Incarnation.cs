@@ -43,7 +43,7 @@ public class Incarnation : SkillEffectPrefab
     [HideInInspector]
     public bool isDestroyTrigger;
 
-    private Vector3 distance = new Vector3(-0.5f, 0f, 0f);
+    private Vector3 followOffset = new Vector3(-0.5f, 0f, 0f);
 
     private void Awake()
     {
@@ -129,7 +129,7 @@ public class Incarnation : SkillEffectPrefab
     {
         if (!isDestroyTrigger)
         {
-            transform.position = Vector3.Lerp(transform.position, target.position + distance, Time.deltaTime * 2f);
+            transform.position = Vector3.Lerp(transform.position, target.position + followOffset, Time.deltaTime * 2f);
         }
     }
 

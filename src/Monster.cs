@@ -289,14 +289,14 @@ public class Monster : CharacterController {
 		
 		float t = 0;
 		Color color = Color.white;
-		SpriteRenderer[] arrSR = obj_RegDoll.GetComponentsInChildren<SpriteRenderer>();
+		SpriteRenderer[] arrSR_RegDoll = obj_RegDoll.GetComponentsInChildren<SpriteRenderer>();
 		// Over about 1 s, after a 1 s wait, the ragdoll darkens from white to half grey.
 		while(t < 1) {
 			color.r = Mathf.Lerp(1f, 0.5f, t);
 			color.g = Mathf.Lerp(1f, 0.5f, t);
 			color.b = Mathf.Lerp(1f, 0.5f, t);
-			for(int i = 0; i < arrSR.Length; i++) {
-				arrSR[i].color = color;
+			for(int i = 0; i < arrSR_RegDoll.Length; i++) {
+				arrSR_RegDoll[i].color = color;
 			}
 			t += Time.deltaTime;
 			yield return null;

@@ -74,17 +74,17 @@ public class Shield : Item
     public void SetData(string data)
     {
         // Expects "level/count". Fewer parts, or non-numeric parts, throw an exception.
-        var tmp = data.Split('/');
-        level = int.Parse(tmp[0]);
-        count = int.Parse(tmp[1]);
+        var split_data = data.Split('/');
+        level = int.Parse(split_data[0]);
+        count = int.Parse(split_data[1]);
     }
     
     public string GetSaveData()
     {
-        StringBuilder item = new StringBuilder();
-        item.Append(level + "/");
-        item.Append(count);
+        StringBuilder sb = new StringBuilder();
+        sb.Append(level + "/");
+        sb.Append(count);
 
-        return item.ToString();
+        return sb.ToString();
     }
 }

@@ -99,8 +99,6 @@ public class Tower : MonoBehaviour
 
     public Floor SetNextFloor()
     {
-        int floorMaxCount = this.floorMaxCount;
-
         if (GameManager.instance.floorCount >= floorMaxCount)
             return null;
 
@@ -118,12 +116,12 @@ public class Tower : MonoBehaviour
         {
             if (GameManager.instance.floorCount < floorMaxCount - 3)
             {
-                int pahIndex = (int)Mathf.Repeat(nextIndex - 3, arrFloor.Length - 1);
-                int pahNextIndex = (int)Mathf.Repeat(nextIndex + 1, arrFloor.Length - 1);
+                int recycledIndex = (int)Mathf.Repeat(nextIndex - 3, arrFloor.Length - 1);
+                int nextNextIndex = (int)Mathf.Repeat(nextIndex + 1, arrFloor.Length - 1);
 
-                arrFloor[pahIndex].monsterHP = DataManager.instance.ENEMY_BASE_HP[GameManager.instance.towerCount] + (GameManager.instance.floorCount + 2) * DataManager.instance.ENEMY_GROW_HP_BY_FLOOR[GameManager.instance.towerCount] * (1 + Mathf.FloorToInt((GameManager.instance.floorCount + 2) / 20f) * DataManager.instance.ENEMY_GROW_HP_BY_FLOOR_FACTOR);
+                arrFloor[recycledIndex].monsterHP = DataManager.instance.ENEMY_BASE_HP[GameManager.instance.towerCount] + (GameManager.instance.floorCount + 2) * DataManager.instance.ENEMY_GROW_HP_BY_FLOOR[GameManager.instance.towerCount] * (1 + Mathf.FloorToInt((GameManager.instance.floorCount + 2) / 20f) * DataManager.instance.ENEMY_GROW_HP_BY_FLOOR_FACTOR);
 
-                StartCoroutine(SetObjectPosition(arrFloor[pahIndex], arrFloor[pahNextIndex].transform.position + Vector3.up * floorHeight, 3.0f, true));
+                StartCoroutine(SetObjectPosition(arrFloor[recycledIndex], arrFloor[nextNextIndex].transform.position + Vector3.up * floorHeight, 3.0f, true));
             }
             else if (GameManager.instance.floorCount == floorMaxCount - 3)
             {

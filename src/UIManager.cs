@@ -1423,25 +1423,25 @@ public class UIManager : MonoBehaviour
     {
         bool isEnable = true;
         float t = 5f;
-        float addTIme = 0f;
+        float timeSinceToggle = 0f;
         float flashTime = 0.5f;
 
         // Flashes for up to 5 s of real frame time. It ends early once the first named enemy is
         // paused, which needs listNamed to hold at least one entry.
         while (t >= 0f && !GameManager.instance.currentFloor.listNamed[0].isPause)
         {
-            if (addTIme >= flashTime)
+            if (timeSinceToggle >= flashTime)
             {
                 isEnable = !isEnable;
                 text_BossCountDown.gameObject.SetActive(isEnable);
                 // Each toggle shortens the interval towards 0.02 s, so the blinking speeds up as
                 // time runs out.
                 flashTime = Mathf.Lerp(flashTime, 0.02f, Time.deltaTime * 10f);
-                addTIme = 0f;
+                timeSinceToggle = 0f;
             }
 
             t -= Time.deltaTime;
-            addTIme += Time.deltaTime;
+            timeSinceToggle += Time.deltaTime;
 
             yield return null;
         }

@@ -310,8 +310,8 @@ public class UI_Inventory : MonoBehaviour
         }
         else
         {
-            int num = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt($"ShieldPieceCount{11}", 0);
-            arrImage_ShieldTierFrame[3].fillAmount = num / 3f;
+            int pieceCount = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("ShieldPieceCount11", 0);
+            arrImage_ShieldTierFrame[3].fillAmount = pieceCount / 3f;
         }
 
         for (int i = 0; i < arrObj_ShieldTierFillIcon.Length; ++i)
@@ -341,8 +341,8 @@ public class UI_Inventory : MonoBehaviour
         }
         else
         {
-            int num = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt($"ArmorPieceCount{11}", 0);
-            arrImage_ArmorTierFrame[3].fillAmount = num / 3f;
+            int pieceCount = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("ArmorPieceCount11", 0);
+            arrImage_ArmorTierFrame[3].fillAmount = pieceCount / 3f;
         }
 
         for (int i = 0; i < arrObj_ArmorTierFillIcon.Length; ++i)
@@ -563,7 +563,7 @@ public class UI_Inventory : MonoBehaviour
 
         // The bonus is taken from the price just paid, before SetEnchantNeedSoul below replaces
         // enchantNeedSoul with the next level's price.
-        int destroyCount = Mathf.RoundToInt(enchantNeedSoul * DataManager.instance.WEAPON_ENCHANT_BIGHIT_FACTOR);
+        int bigHitSoul = Mathf.RoundToInt(enchantNeedSoul * DataManager.instance.WEAPON_ENCHANT_BIGHIT_FACTOR);
 
         SetEnchantNeedSoul();
         SetDestroyGetSoul();
@@ -605,7 +605,7 @@ public class UI_Inventory : MonoBehaviour
         if (Random.value < DataManager.instance.WEAPON_ENCHANT_BIGHIT_PERCENT)
         {
             SoundManager.instance.Play("ui_inventory_bighit");
-            StartCoroutine(ShowBigHitCoroutine(true, destroyCount, enchantButton));
+            StartCoroutine(ShowBigHitCoroutine(true, bigHitSoul, enchantButton));
 
             if(CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetBool("PleaseRate", false) == false)
             {
@@ -718,7 +718,7 @@ public class UI_Inventory : MonoBehaviour
         // The big-hit bonus is derived from the payout actually given, doubled when an ad was
         // watched, and is never below 1. It is computed before the items are removed. Example:
         // payout 40, doubled to 80, with a factor of 0.5 gives 40.
-        int destroyCount = Mathf.Clamp(Mathf.RoundToInt((isWithAD ? destroyGetSoul * 2 : destroyGetSoul) * DataManager.instance.WEAPON_DESTROY_BIGHIT_FACTOR), 1, int.MaxValue);
+        int bigHitSoul = Mathf.Clamp(Mathf.RoundToInt((isWithAD ? destroyGetSoul * 2 : destroyGetSoul) * DataManager.instance.WEAPON_DESTROY_BIGHIT_FACTOR), 1, int.MaxValue);
 
         if(isDestroyCheckboxOn)
         {
@@ -773,7 +773,7 @@ public class UI_Inventory : MonoBehaviour
         if (Random.value < DataManager.instance.WEAPON_DESTROY_BIGHIT_PERCENT)
         {
             SoundManager.instance.Play("ui_inventory_bighit");
-            StartCoroutine(ShowBigHitCoroutine(false, destroyCount));
+            StartCoroutine(ShowBigHitCoroutine(false, bigHitSoul));
         }
         else
         {
@@ -1333,8 +1333,8 @@ public class UI_Inventory : MonoBehaviour
         int towerCount = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("LastTowerCount", 0);
         // Chest tier = towerCount × 6 + (floorCount mod 111) / 20, using integer division, clamped
         // to 0..17. Example: tower 1, floor 45 gives 6 + 2 = 8.
-        int num = towerCount * 6 + (floorCount % 111) / 20;
-        num = Mathf.Clamp(num, 0, 17);
+        int tier = towerCount * 6 + (floorCount % 111) / 20;
+        tier = Mathf.Clamp(tier, 0, 17);
 
         switch (caseNum)
         {
@@ -1346,12 +1346,12 @@ public class UI_Inventory : MonoBehaviour
                     if (GameManager.instance.skullCount >= 500)
                     {
                         GameManager.instance.skullCount -= 500;
-                        InventoryManager.instance.AddChest(num + 1000000, true);
+                        InventoryManager.instance.AddChest(tier + 1000000, true);
                     }
                 }
                 else
                 {
-                    InventoryManager.instance.AddChest(num + 1000000, true);
+                    InventoryManager.instance.AddChest(tier + 1000000, true);
                 }
 
                 break;
@@ -1363,7 +1363,7 @@ public class UI_Inventory : MonoBehaviour
                     // The bundle price yields 11 chests.
                     for (int i = 0; i < 11; ++i)
                     {
-                        InventoryManager.instance.AddChest(num + 1000000, true);
+                        InventoryManager.instance.AddChest(tier + 1000000, true);
                     }
                 }
                 break;
@@ -1371,7 +1371,7 @@ public class UI_Inventory : MonoBehaviour
                 if (GameManager.instance.goldSkullCount >= 100)
                 {
                     GameManager.instance.goldSkullCount -= 100;
-                    InventoryManager.instance.AddChest(num + 10000000, true);
+                    InventoryManager.instance.AddChest(tier + 10000000, true);
                 }
                 break;
         }

@@ -112,57 +112,57 @@ public class Weapon : Item
     {
         // Field order must match GetSaveData. A '/' inside name would shift every later field.
         // Floats are parsed in the current culture.
-        var tmp = data.Split('/');
+        var split_data = data.Split('/');
 
-        type = (ITEM_TYPE)int.Parse(tmp[0]);
-        grade = (ITEM_GRADE)int.Parse(tmp[1]);
-        weapon_type = (WEAPON_TYPE)int.Parse(tmp[2]);
-        swordSkill = (SWORD_SKILL)int.Parse(tmp[3]);
-        spearSkill = (SPEAR_SKILL)int.Parse(tmp[4]);
-        clawSkill = (CLAW_SKILL)int.Parse(tmp[5]);
+        type = (ITEM_TYPE)int.Parse(split_data[0]);
+        grade = (ITEM_GRADE)int.Parse(split_data[1]);
+        weapon_type = (WEAPON_TYPE)int.Parse(split_data[2]);
+        swordSkill = (SWORD_SKILL)int.Parse(split_data[3]);
+        spearSkill = (SPEAR_SKILL)int.Parse(split_data[4]);
+        clawSkill = (CLAW_SKILL)int.Parse(split_data[5]);
 
-        name = tmp[6];
-        itemLevel = int.Parse(tmp[7]);
-        minDamage = float.Parse(tmp[8]);
-        maxDamage = float.Parse(tmp[9]);
-        damage = float.Parse(tmp[10]);
-        minCritical = float.Parse(tmp[11]);
-        maxCritical = float.Parse(tmp[12]);
-        critical = float.Parse(tmp[13]);
-        enchant = int.Parse(tmp[14]);
-        totalSoul = int.Parse(tmp[15]);
+        name = split_data[6];
+        itemLevel = int.Parse(split_data[7]);
+        minDamage = float.Parse(split_data[8]);
+        maxDamage = float.Parse(split_data[9]);
+        damage = float.Parse(split_data[10]);
+        minCritical = float.Parse(split_data[11]);
+        maxCritical = float.Parse(split_data[12]);
+        critical = float.Parse(split_data[13]);
+        enchant = int.Parse(split_data[14]);
+        totalSoul = int.Parse(split_data[15]);
 
-        rerollCount = int.Parse(tmp[16]);
+        rerollCount = int.Parse(split_data[16]);
     }
 
     public string GetSaveData()
     {
-        StringBuilder item = new StringBuilder();
+        StringBuilder sb = new StringBuilder();
 
-        item.Append((int)type + "/");
-        item.Append((int)grade + "/");
-        item.Append((int)weapon_type + "/");
-        item.Append((int)swordSkill + "/");
-        item.Append((int)spearSkill + "/");
-        item.Append((int)clawSkill + "/");
+        sb.Append((int)type + "/");
+        sb.Append((int)grade + "/");
+        sb.Append((int)weapon_type + "/");
+        sb.Append((int)swordSkill + "/");
+        sb.Append((int)spearSkill + "/");
+        sb.Append((int)clawSkill + "/");
 
         // If the name contains '/', the constructor that takes a data string splits it wrongly on
         // load.
-        item.Append(name + "/");
-        item.Append(itemLevel + "/");
+        sb.Append(name + "/");
+        sb.Append(itemLevel + "/");
         // Floats are written in the current culture, which must match the culture used by
         // float.Parse when the data is loaded.
-        item.Append(minDamage + "/");
-        item.Append(maxDamage + "/");
-        item.Append(damage + "/");
-        item.Append(minCritical + "/");
-        item.Append(maxCritical + "/");
-        item.Append(critical + "/");
-        item.Append(enchant + "/");
-        item.Append(totalSoul + "/");
+        sb.Append(minDamage + "/");
+        sb.Append(maxDamage + "/");
+        sb.Append(damage + "/");
+        sb.Append(minCritical + "/");
+        sb.Append(maxCritical + "/");
+        sb.Append(critical + "/");
+        sb.Append(enchant + "/");
+        sb.Append(totalSoul + "/");
 
-        item.Append(rerollCount);
+        sb.Append(rerollCount);
 
-        return item.ToString();
+        return sb.ToString();
     }
 }
