@@ -302,16 +302,16 @@ public class UI_Inventory : MonoBehaviour
             arrImage_ShieldTierFrame[(int)InventoryManager.instance.listShield[i].grade].fillAmount += (InventoryManager.instance.listShield[i] as Shield).level > 0 ? 1f / InventoryManager.instance.GetGradeTotalCount(ITEM_TYPE.SHIELD, InventoryManager.instance.listShield[i].grade) : 0;
         }
 
-        // Frame 3 is full once the last item is owned. Otherwise it shows collected pieces out of
-        // 3. Example: 2 pieces gives 0.667.
+        // The hell frame is full once the last item is owned. Otherwise it shows collected pieces
+        // out of 3. Example: 2 pieces gives 0.667.
         if ((InventoryManager.instance.listShield[InventoryManager.instance.listShield.Count - 1] as Shield).level > 0)
         {
-            arrImage_ShieldTierFrame[3].fillAmount = 1;
+            arrImage_ShieldTierFrame[(int)ITEM_GRADE.HELL].fillAmount = 1;
         }
         else
         {
             int pieceCount = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("ShieldPieceCount11", 0);
-            arrImage_ShieldTierFrame[3].fillAmount = pieceCount / 3f;
+            arrImage_ShieldTierFrame[(int)ITEM_GRADE.HELL].fillAmount = pieceCount / 3f;
         }
 
         for (int i = 0; i < arrObj_ShieldTierFillIcon.Length; ++i)
@@ -337,12 +337,12 @@ public class UI_Inventory : MonoBehaviour
 
         if ((InventoryManager.instance.listArmor[InventoryManager.instance.listArmor.Count - 1] as Armor).level > 0)
         {
-            arrImage_ArmorTierFrame[3].fillAmount = 1;
+            arrImage_ArmorTierFrame[(int)ITEM_GRADE.HELL].fillAmount = 1;
         }
         else
         {
             int pieceCount = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("ArmorPieceCount11", 0);
-            arrImage_ArmorTierFrame[3].fillAmount = pieceCount / 3f;
+            arrImage_ArmorTierFrame[(int)ITEM_GRADE.HELL].fillAmount = pieceCount / 3f;
         }
 
         for (int i = 0; i < arrObj_ArmorTierFillIcon.Length; ++i)
@@ -656,9 +656,9 @@ public class UI_Inventory : MonoBehaviour
         }
         else
         {
-            // Grades 0 and 1 are dismantled without a confirmation popup. Higher grades, and every
-            // dismantle-all, go through a popup.
-            if ((int)selectedItem.grade > 1)
+            // Normal and rare items are dismantled without a confirmation popup. Higher grades, and
+            // every dismantle-all, go through a popup.
+            if (selectedItem.grade > ITEM_GRADE.RARE)
             {
                 UIManager.instance.ShowPopup(string.Format(JsonManager.instance.GetLanguageText("POPUP_DESTROY"), string.Format("<color={0}>{1}</color>", arrGradeColorHex[(int)selectedItem.grade], JsonManager.instance.GetLanguageText(selectedItem.grade.ToString()))), Callback_Destroy);
             }
@@ -1058,7 +1058,7 @@ public class UI_Inventory : MonoBehaviour
                     }
                 }
 
-                text_InfoCritical.text = string.Format("{0:F1}%", weapon.critical * 100, weapon.minCritical * 100, weapon.maxCritical * 100);
+                text_InfoCritical.text = string.Format("{0:F1}%", weapon.critical * 100);
                 text_InfoEnchant.text = weapon.enchant > 0 ? string.Format("+{0}", weapon.enchant) : string.Empty;
                 break;
             case ITEM_TYPE.SHIELD:
@@ -1385,10 +1385,9 @@ public class UI_Inventory : MonoBehaviour
 
     public void RefreshShieldAndArmorTab()
     {
-        // Tab indices 1 and 2 hold the shield and armor views. Both are refreshed, whichever one
-        // is visible.
-        arrObj_Tab[1].BroadcastMessage("Initialize", SendMessageOptions.DontRequireReceiver);
-        arrObj_Tab[2].BroadcastMessage("Initialize", SendMessageOptions.DontRequireReceiver);
+        // Both the shield and armor views are refreshed, whichever one is visible.
+        arrObj_Tab[(int)INVENTORY_STATE.SHIELD].BroadcastMessage("Initialize", SendMessageOptions.DontRequireReceiver);
+        arrObj_Tab[(int)INVENTORY_STATE.ARMOR].BroadcastMessage("Initialize", SendMessageOptions.DontRequireReceiver);
 
         ShieldFrameFill();
         ArmorFrameFill();
