@@ -174,11 +174,8 @@ public class Pet : MonoBehaviour
     /// </summary>
     IEnumerator SingleAttackCoroutine()
     {
-        float damageFactor;
-        float finalDamage;
-
-        damageFactor = DataManager.instance.PET_SINGLE_ATTACK_FACTOR;
-        finalDamage = 0;
+        float damageFactor = DataManager.instance.PET_SINGLE_ATTACK_FACTOR;
+        float finalDamage = 0;
         WaitForSeconds wait = new WaitForSeconds(DataManager.instance.PET_SINGLE_ATTACK_COOLTIME);
 
         while (true)
@@ -217,15 +214,12 @@ public class Pet : MonoBehaviour
     /// </summary>
     IEnumerator MultiAttackCoroutine()
     {
-        float damageFactor;
-        float finalDamage;
-
-        damageFactor = DataManager.instance.PET_MULTI_ATTACK_FACTOR;
-        finalDamage = 0;
-        WaitForSeconds wait = new WaitForSeconds(0.65f);
+        float damageFactor = DataManager.instance.PET_MULTI_ATTACK_FACTOR;
+        float finalDamage = 0;
+        WaitForSeconds waitWindUp = new WaitForSeconds(0.65f);
         // The attack phase itself takes 0.65 + 3×0.1 + 0.35 + 3×0.1 = 1.6 s. Subtracting 1.3 + 0.3
         // keeps the full cycle equal to PET_MULTI_ATTACK_COOLTIME.
-        WaitForSeconds wait2 = new WaitForSeconds(DataManager.instance.PET_MULTI_ATTACK_COOLTIME - 1.3f - 0.3f);
+        WaitForSeconds waitRestOfCooldown = new WaitForSeconds(DataManager.instance.PET_MULTI_ATTACK_COOLTIME - 1.3f - 0.3f);
 
         while (true)
         {
@@ -239,7 +233,7 @@ public class Pet : MonoBehaviour
                 animator.SetTrigger("Attack");
 
                 // Waits for the attack animation to wind up before the bolts appear.
-                yield return wait;
+                yield return waitWindUp;
 
                 for (int i = 0; i < 3; i++)
                 {
@@ -276,7 +270,7 @@ public class Pet : MonoBehaviour
                 }
             }
 
-            yield return wait2;
+            yield return waitRestOfCooldown;
         }
     }
 }
